@@ -213,7 +213,7 @@ namespace Brirono
         public UFS_STATUS Init()
         {
             int RetVal = _UFScanner.UFS_Init();
-            if (RetVal != (int)UFS_STATUS.UFS_OK)
+            if (RetVal != (int)UFS_STATUS.OK)
             {
                 return (UFS_STATUS)RetVal;
             }
@@ -232,7 +232,7 @@ namespace Brirono
         public UFS_STATUS Update()
         {
             int RetVal = _UFScanner.UFS_Update();
-            if (RetVal != (int)UFS_STATUS.UFS_OK)
+            if (RetVal != (int)UFS_STATUS.OK)
             {
                 return (UFS_STATUS)RetVal;
             }
@@ -248,7 +248,7 @@ namespace Brirono
         public UFS_STATUS Uninit()
         {
             int RetVal = _UFScanner.UFS_Uninit();
-            if (RetVal != (int)UFS_STATUS.UFS_OK)
+            if (RetVal != (int)UFS_STATUS.OK)
             {
                 return (UFS_STATUS)RetVal;
             }
@@ -308,7 +308,7 @@ namespace Brirono
                 get
                 {
                     IntPtr ScannerHandle;
-                    if (_UFScanner.UFS_GetScannerHandleByID(Encoding.ASCII.GetBytes(ScannerID), out ScannerHandle) != (int)UFS_STATUS.UFS_OK)
+                    if (_UFScanner.UFS_GetScannerHandleByID(Encoding.ASCII.GetBytes(ScannerID), out ScannerHandle) != (int)UFS_STATUS.OK)
                     {
                         return null;
                     }

@@ -1,0 +1,41 @@
+using System;
+using System.Threading;
+using System.Windows.Forms;
+using Brirono;
+
+namespace ScannerExample
+{
+    // Lists the attached scanners, then reports plug events for as many seconds as the command line says.
+    static class Program
+    {
+        [STAThread]
+        static int Main(string[] args)
+        {
+            int seconds = args.Length > 0 ? int.Parse(args[0]) : 5;
+            using (Form form = new Form())
+            {
+                IntPtr handle = form.Handle; // events are invoked through the form, which needs its window handle
+                UFScannerManager manager = new UFScannerManager(form);
+                manager.ScannerEvent += (sender, e) => Console.WriteLine("Scanner {0} {1}", e.ScannerID, e.SensorOn ? "attached" : "removed");
+                UFS_STATUS status = manager.Init();
+                if (status != UFS_STATUS.OK)
+                {
+                    Console.WriteLine("Init: " + status);
+                    return 1;
+                }
+                for (int i = 0; i < manager.Scanners.Count; i++)
+                {
+                    UFScanner scanner = manager.Scanners[i];
+                    Console.WriteLine("{0}: type {1}, serial {2}", scanner.ID, scanner.ScannerType, scanner.Serial);
+                }
+                for (DateTime end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(100))
+                {
+                    manager.Update();
+                    Application.DoEvents();
+                }
+                manager.Uninit();
+            }
+            return 0;
+        }
+    }
+}
