@@ -1063,7 +1063,8 @@ namespace Brirono
 		public UFS_STATUS DrawCaptureImageBuffer(Graphics g, Rectangle rect, bool DrawCore)
 		{
             IntPtr hdc = g.GetHdc();
-			return (UFS_STATUS)_UFScanner.UFS_DrawCaptureImageBuffer(m_hScanner, hdc, rect.Left, rect.Top, rect.Right, rect.Bottom,  DrawCore == true? 1: 0);
+			try { return (UFS_STATUS)_UFScanner.UFS_DrawCaptureImageBuffer(m_hScanner, hdc, rect.Left, rect.Top, rect.Right, rect.Bottom,  DrawCore == true? 1: 0); }
+			finally { g.ReleaseHdc(hdc); }
 		} 
 
 		public UFS_STATUS SaveCaptureImageBufferTo38104(string FileName)
@@ -1189,7 +1190,8 @@ namespace Brirono
         public UFS_STATUS DrawFeatureBuffer(Graphics g, Rectangle rect, bool DrawCore)
         {
             IntPtr hdc = g.GetHdc();
-            return (UFS_STATUS)_UFScanner.UFS_DrawFeatureBuffer(m_hScanner, hdc, rect.Left, rect.Top, rect.Right, rect.Bottom, DrawCore == true ? 1 : 0);
+            try { return (UFS_STATUS)_UFScanner.UFS_DrawFeatureBuffer(m_hScanner, hdc, rect.Left, rect.Top, rect.Right, rect.Bottom, DrawCore == true ? 1 : 0); }
+            finally { g.ReleaseHdc(hdc); }
         }
 
         public UFS_STATUS SelectTemplate(byte[,] ppTemplateInput, int[] pnTemplateInputSize, int nTemplateInputNum,

@@ -10,6 +10,7 @@
  */
 #define _GNU_SOURCE
 #include <dirent.h>
+#include <dlfcn.h>
 #include <pthread.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -48,6 +49,11 @@ typedef struct {
     int params[INT_PARAMS];
     char lfd_file[MAX_PATH_LEN], nfiq2_file[MAX_PATH_LEN], language[12];
     int template_type, device_template_type;
+    volatile int capturing, abort_capture;
+    pthread_t capture_thread;
+    int capture_once;                   /* auto capture: one frame, then stop */
+    capture_proc capture_cb;
+    void *capture_param;
 } scanner_t;
 
 static pthread_mutex_t g_lock = PTHREAD_RECURSIVE_MUTEX_INITIALIZER_NP;
@@ -422,4 +428,243 @@ int UFS_GetCaptureImageBufferInfo(void *hScanner, int *nWidth, int *nHeight, int
     *nHeight = s->height;
     *nResolution = s->resolution;
     RETURN(UFS_OK);
+}
+
+/* ---- Capture ---- */
+
+/* Takes the scanner's next image into the capture buffer; none left: no finger on the sensor. */
+static int take_image(scanner_t *s)
+{
+    if (s->next >= s->nimages) return UFS_ERR_CAPTURE_TIMEOUT;
+    memcpy(s->buf, s->images[s->next++], (size_t)s->width * s->height);
+    return UFS_OK;
+}
+
+int UFS_CaptureSingleImage(void *hScanner)
+{
+    SCANNER(hScanner);
+    if (s->capturing) RETURN(UFS_ERR_CAPTURE_RUNNING);
+    RETURN(take_image(s));
+}
+
+int UFS_ClearCaptureImageBuffer(void *hScanner)
+{
+    SCANNER(hScanner);
+    memset(s->buf, 255, (size_t)s->width * s->height);
+    RETURN(UFS_OK);
+}
+
+int UFS_GetCaptureImageBuffer(void *hScanner, unsigned char *ImageData)
+{
+    SCANNER(hScanner);
+    memcpy(ImageData, s->buf, (size_t)s->width * s->height);
+    RETURN(UFS_OK);
+}
+
+static void *capture_loop(void *arg)
+{
+    scanner_t *s = arg;
+    for (;;) {
+        unsigned char *frame;
+        int w, h, more;
+        pthread_mutex_lock(&g_lock);
+        if (s->abort_capture || take_image(s) != UFS_OK) break;
+        w = s->width;
+        h = s->height;
+        frame = malloc((size_t)w * h);
+        memcpy(frame, s->buf, (size_t)w * h);
+        pthread_mutex_unlock(&g_lock);
+        more = s->capture_cb(s, 1, frame, w, h, s->resolution, s->capture_param);
+        free(frame);
+        pthread_mutex_lock(&g_lock);
+        if (!more || s->capture_once) break;
+        pthread_mutex_unlock(&g_lock);
+    }
+    s->capturing = 0;
+    pthread_mutex_unlock(&g_lock);
+    return NULL;
+}
+
+static int start_capture(void *hScanner, capture_proc CaptureProc, void *pParam, int once)
+{
+    SCANNER(hScanner);
+    if (s->capturing) RETURN(UFS_ERR_CAPTURE_RUNNING);
+    if (!CaptureProc) RETURN(UFS_ERR_INVALID_PARAMETERS);
+    s->capture_cb = CaptureProc;
+    s->capture_param = pParam;
+    s->capture_once = once;
+    s->abort_capture = 0;
+    s->capturing = 1;
+    if (pthread_create(&s->capture_thread, NULL, capture_loop, s)) {
+        s->capturing = 0;
+        RETURN(UFS_ERROR);
+    }
+    pthread_detach(s->capture_thread);
+    RETURN(UFS_OK);
+}
+
+int UFS_StartCapturing(void *hScanner, capture_proc CaptureProc, void *pParam)
+{
+    return start_capture(hScanner, CaptureProc, pParam, 0);
+}
+
+int UFS_StartAutoCapture(void *hScanner, capture_proc CaptureProc, void *pParam)
+{
+    return start_capture(hScanner, CaptureProc, pParam, 1);
+}
+
+int UFS_IsCapturing(void *hScanner, int *bCapturing)
+{
+    SCANNER(hScanner);
+    *bCapturing = s->capturing;
+    RETURN(UFS_OK);
+}
+
+int UFS_AbortCapturing(void *hScanner)
+{
+    SCANNER(hScanner);
+    s->abort_capture = 1;
+    pthread_mutex_unlock(&g_lock);
+    /* Waits for the capture thread to end, unless the capture callback itself aborts. */
+    if (!pthread_equal(pthread_self(), s->capture_thread))
+        while (s->capturing) usleep(1000);
+    return UFS_OK;
+}
+
+/* ---- BMP ---- */
+
+static int bmp_size(int w, int h)
+{
+    return 14 + 40 + 1024 + ((w + 3) / 4 * 4) * h;
+}
+
+static void put32(unsigned char *p, int v) { p[0] = v; p[1] = v >> 8; p[2] = v >> 16; p[3] = v >> 24; }
+
+/* Writes an 8-bit grey BMP file: header, 256-entry grey palette, rows bottom-up padded to 4 bytes. */
+static int write_bmp(unsigned char *out, const unsigned char *pix, int w, int h)
+{
+    int i, y, stride = (w + 3) / 4 * 4, size = bmp_size(w, h);
+    memset(out, 0, 14 + 40);
+    out[0] = 'B';
+    out[1] = 'M';
+    put32(out + 2, size);
+    put32(out + 10, 14 + 40 + 1024);
+    put32(out + 14, 40);
+    put32(out + 18, w);
+    put32(out + 22, h);
+    out[26] = 1;
+    out[28] = 8;
+    put32(out + 34, stride * h);
+    put32(out + 46, 256);
+    for (i = 0; i < 256; i++) {
+        unsigned char *e = out + 54 + 4 * i;
+        e[0] = e[1] = e[2] = i;
+        e[3] = 0;
+    }
+    for (y = 0; y < h; y++) {
+        unsigned char *row = out + 54 + 1024 + (size_t)(h - 1 - y) * stride;
+        memcpy(row, pix + (size_t)y * w, w);
+        memset(row + w, 0, stride - w);
+    }
+    return size;
+}
+
+static int save_file(const char *name, const unsigned char *data, int size)
+{
+    FILE *f = name ? fopen(name, "wb") : NULL;
+    int ok;
+    if (!f) return UFS_ERR_INVALID_PARAMETERS;
+    ok = fwrite(data, 1, size, f) == (size_t)size;
+    return fclose(f) == 0 && ok ? UFS_OK : UFS_ERROR;
+}
+
+static int save_bmp(const char *name, const unsigned char *pix, int w, int h)
+{
+    unsigned char *bmp = malloc(bmp_size(w, h));
+    int st = save_file(name, bmp, write_bmp(bmp, pix, w, h));
+    free(bmp);
+    return st;
+}
+
+int UFS_GetCaptureImageBufferToBMPImageBuffer(void *hScanner, unsigned char *ImageData, int *nImageDataLength)
+{
+    SCANNER(hScanner);
+    *nImageDataLength = write_bmp(ImageData, s->buf, s->width, s->height);
+    RETURN(UFS_OK);
+}
+
+int UFS_SaveCaptureImageBufferToBMP(void *hScanner, const char *szFileName)
+{
+    SCANNER(hScanner);
+    RETURN(save_bmp(szFileName, s->buf, s->width, s->height));
+}
+
+/* ---- Drawing on a GDI+ graphics (libgdiplus under Mono) ---- */
+
+static void *gdip(const char *name)
+{
+    static void *lib;
+    if (!lib) lib = dlopen("libgdiplus.so.0", RTLD_LAZY);
+    return lib ? dlsym(lib, name) : NULL;
+}
+
+typedef struct { int x, y, dir, strength; } point_t;
+static int find_points(const unsigned char *img, int w, int h, point_t *pts, int max);
+
+/* Draws the image scaled into the rectangle; with features, marks the feature points and, with bCore, the core. */
+static int draw(scanner_t *s, void *hDC, int l, int t, int r, int b, int features, int core)
+{
+    int (*from_hdc)(void *, void **) = gdip("GdipCreateFromHDC");
+    int (*from_scan0)(int, int, int, int, unsigned char *, void **) = gdip("GdipCreateBitmapFromScan0");
+    int (*draw_image)(void *, void *, int, int, int, int) = gdip("GdipDrawImageRectI");
+    int (*dispose_image)(void *) = gdip("GdipDisposeImage");
+    int (*delete_graphics)(void *) = gdip("GdipDeleteGraphics");
+    int i, n = 0, w = s->width, h = s->height, cx = 0, cy = 0, st = UFS_ERROR;
+    unsigned int *argb;
+    void *graphics = NULL, *bitmap = NULL;
+    point_t pts[4096];
+    if (!from_hdc || !from_scan0 || !draw_image || !dispose_image || !delete_graphics) return UFS_ERR_NOT_SUPPORTED;
+    if (!hDC || r <= l || b <= t) return UFS_ERR_INVALID_PARAMETERS;
+    argb = malloc((size_t)w * h * 4);
+    for (i = 0; i < w * h; i++) argb[i] = 0xFF000000u | s->buf[i] * 0x010101u;
+    if (features) n = find_points(s->buf, w, h, pts, 4096);
+    for (i = 0; i < n; i++) {
+        int dx, dy;
+        for (dy = -1; dy <= 1; dy++)
+            for (dx = -1; dx <= 1; dx++) argb[(pts[i].y + dy) * w + pts[i].x + dx] = 0xFFFF0000u;
+        cx += pts[i].x;
+        cy += pts[i].y;
+    }
+    if (core && n > 0) {
+        for (i = -4; i <= 4; i++) {
+            if (cx / n + i >= 0 && cx / n + i < w) argb[cy / n * w + cx / n + i] = 0xFF0000FFu;
+            if (cy / n + i >= 0 && cy / n + i < h) argb[(cy / n + i) * w + cx / n] = 0xFF0000FFu;
+        }
+    }
+    if (from_hdc(hDC, &graphics) == 0 && from_scan0(w, h, w * 4, 0x26200A, (unsigned char *)argb, &bitmap) == 0
+        && draw_image(graphics, bitmap, l, t, r - l, b - t) == 0)
+        st = UFS_OK;
+    if (bitmap) dispose_image(bitmap);
+    if (graphics) delete_graphics(graphics);
+    free(argb);
+    return st;
+}
+
+int UFS_DrawCaptureImageBuffer(void *hScanner, void *hDC, int nLeft, int nTop, int nRight, int nBottom, int bCore)
+{
+    SCANNER(hScanner);
+    RETURN(draw(s, hDC, nLeft, nTop, nRight, nBottom, 0, 0));
+}
+
+int UFS_DrawFeatureBuffer(void *hScanner, void *hDC, int nLeft, int nTop, int nRight, int nBottom, int bCore)
+{
+    SCANNER(hScanner);
+    RETURN(draw(s, hDC, nLeft, nTop, nRight, nBottom, 1, bCore));
+}
+
+/* ---- Feature points (the template issue gives the extractor) ---- */
+
+static int find_points(const unsigned char *img, int w, int h, point_t *pts, int max)
+{
+    return 0;
 }
