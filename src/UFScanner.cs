@@ -1197,13 +1197,33 @@ namespace Brirono
         public UFS_STATUS SelectTemplate(byte[,] ppTemplateInput, int[] pnTemplateInputSize, int nTemplateInputNum,
                              byte[,] ppTemplateOutput, int[] pnTemplateOutputSize, int nTemplateOutputNum)
         {
-            return (UFS_STATUS)_UFScanner.UFS_SelectTemplate(m_hScanner, ppTemplateInput, pnTemplateInputSize, nTemplateInputNum, ppTemplateOutput, pnTemplateOutputSize, nTemplateOutputNum);
+            // 네이티브 함수는 템플릿 포인터 배열을 읽으므로 각 행을 byte[][] 오버로드로 넘긴다.
+            byte[][] templateOutput = Rows(ppTemplateOutput);
+            UFS_STATUS res = SelectTemplate(Rows(ppTemplateInput), pnTemplateInputSize, nTemplateInputNum, templateOutput, pnTemplateOutputSize, nTemplateOutputNum);
+            for (int i = 0; i < templateOutput.Length; i++)
+                Buffer.BlockCopy(templateOutput[i], 0, ppTemplateOutput, i * templateOutput[i].Length, templateOutput[i].Length);
+            return res;
+        }
+
+        private static byte[][] Rows(byte[,] array)
+        {
+            byte[][] rows = new byte[array.GetLength(0)][];
+            for (int i = 0; i < rows.Length; i++)
+            {
+                rows[i] = new byte[array.GetLength(1)];
+                Buffer.BlockCopy(array, i * rows[i].Length, rows[i], 0, rows[i].Length);
+            }
+            return rows;
         }
 
         public UFS_STATUS SelectTemplateEx(int nBufferSize, byte[,] ppTemplateInput, int[] pnTemplateInputSize, int nTemplateInputNum,
                              byte[,] ppTemplateOutput, int[] pnTemplateOutputSize, int nTemplateOutputNum)
         {
-            return (UFS_STATUS)_UFScanner.UFS_SelectTemplateEx(m_hScanner, nBufferSize, ppTemplateInput, pnTemplateInputSize, nTemplateInputNum, ppTemplateOutput, pnTemplateOutputSize, nTemplateOutputNum);
+            byte[][] templateOutput = Rows(ppTemplateOutput);
+            UFS_STATUS res = SelectTemplateEx(nBufferSize, Rows(ppTemplateInput), pnTemplateInputSize, nTemplateInputNum, templateOutput, pnTemplateOutputSize, nTemplateOutputNum);
+            for (int i = 0; i < templateOutput.Length; i++)
+                Buffer.BlockCopy(templateOutput[i], 0, ppTemplateOutput, i * templateOutput[i].Length, templateOutput[i].Length);
+            return res;
         }
 
         public UFS_STATUS SelectTemplateEx(int nBufferSize, byte[][] ppTemplateInput, int[] pnTemplateInputSize, int nTemplateInputNum,

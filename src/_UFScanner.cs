@@ -239,17 +239,7 @@ namespace Brirono
             return Environment.Is64BitProcess ? _UFScanner_x64.UFS_SelectTemplate(hScanner, ppTemplateInput, pnTemplateInputSize, nTemplateInputNum, ppTemplateOutput, pnTemplateOutputSize, nTemplateOutputNum) : _UFScanner_.UFS_SelectTemplate(hScanner, ppTemplateInput, pnTemplateInputSize, nTemplateInputNum, ppTemplateOutput, pnTemplateOutputSize, nTemplateOutputNum);
         }
 
-        public static Int32 UFS_SelectTemplate(IntPtr hScanner, byte[,] ppTemplateInput, Int32[] pnTemplateInputSize, Int32 nTemplateInputNum, byte[,] ppTemplateOutput, Int32[] pnTemplateOutputSize, Int32 nTemplateOutputNum)
-        {
-            return Environment.Is64BitProcess ? _UFScanner_x64.UFS_SelectTemplate(hScanner, ppTemplateInput, pnTemplateInputSize, nTemplateInputNum, ppTemplateOutput, pnTemplateOutputSize, nTemplateOutputNum) : _UFScanner_.UFS_SelectTemplate(hScanner, ppTemplateInput, pnTemplateInputSize, nTemplateInputNum, ppTemplateOutput, pnTemplateOutputSize, nTemplateOutputNum);
-        }
-
         public static Int32 UFS_SelectTemplateEx(IntPtr hScanner, Int32 nBufferSize, IntPtr[] ppTemplateInput, Int32[] pnTemplateInputSize, Int32 nTemplateInputNum, IntPtr[] ppTemplateOutput, Int32[] pnTemplateOutputSize, Int32 nTemplateOutputNum)
-        {
-            return Environment.Is64BitProcess ? _UFScanner_x64.UFS_SelectTemplateEx(hScanner, nBufferSize, ppTemplateInput, pnTemplateInputSize, nTemplateInputNum, ppTemplateOutput, pnTemplateOutputSize, nTemplateOutputNum) : _UFScanner_.UFS_SelectTemplateEx(hScanner, nBufferSize, ppTemplateInput, pnTemplateInputSize, nTemplateInputNum, ppTemplateOutput, pnTemplateOutputSize, nTemplateOutputNum);
-        }
-
-        public static Int32 UFS_SelectTemplateEx(IntPtr hScanner, Int32 nBufferSize, byte[,] ppTemplateInput, Int32[] pnTemplateInputSize, Int32 nTemplateInputNum, byte[,] ppTemplateOutput, Int32[] pnTemplateOutputSize, Int32 nTemplateOutputNum)
         {
             return Environment.Is64BitProcess ? _UFScanner_x64.UFS_SelectTemplateEx(hScanner, nBufferSize, ppTemplateInput, pnTemplateInputSize, nTemplateInputNum, ppTemplateOutput, pnTemplateOutputSize, nTemplateOutputNum) : _UFScanner_.UFS_SelectTemplateEx(hScanner, nBufferSize, ppTemplateInput, pnTemplateInputSize, nTemplateInputNum, ppTemplateOutput, pnTemplateOutputSize, nTemplateOutputNum);
         }

@@ -11,6 +11,8 @@
 #define _GNU_SOURCE
 #include <dirent.h>
 #include <dlfcn.h>
+#include <math.h>
+#include <openssl/evp.h>
 #include <pthread.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -22,9 +24,11 @@
 #define UFS_ERR_CAPTURE_TIMEOUT -11
 #define UFS_ERR_NOT_SUPPORTED -111
 #define UFS_ERR_INVALID_PARAMETERS -112
+#define UFS_ERR_UNKNOWN_TEMPLATE_FORMAT -120
 #define UFS_ERR_ALREADY_INITIALIZED -201
 #define UFS_ERR_NOT_INITIALIZED -202
 #define UFS_ERR_CAPTURE_RUNNING -211
+#define UFS_ERR_NOT_GOOD_IMAGE -301
 
 #define MAX_SCANNERS 16
 #define MAX_PATH_LEN 1024
@@ -54,6 +58,8 @@ typedef struct {
     int capture_once;                   /* auto capture: one frame, then stop */
     capture_proc capture_cb;
     void *capture_param;
+    int enc_mode, enc_key_len;          /* template encryption; key length 0: none */
+    unsigned char enc_key[32], enc_iv[16];
 } scanner_t;
 
 static pthread_mutex_t g_lock = PTHREAD_RECURSIVE_MUTEX_INITIALIZER_NP;
@@ -662,9 +668,270 @@ int UFS_DrawFeatureBuffer(void *hScanner, void *hDC, int nLeft, int nTop, int nR
     RETURN(draw(s, hDC, nLeft, nTop, nRight, nBottom, 1, bCore));
 }
 
-/* ---- Feature points (the template issue gives the extractor) ---- */
+/* ---- Feature points and templates (a plain stand-in for the maker's algorithm) ---- */
 
+#define BLOCK 16
+#define RIDGE_CONTRAST 20.0
+#define MIN_POINTS 8
+#define TEMPLATE_HEADER 8
+
+/* Grey-level spread of a block, and its ridge direction quantised to 8 steps from the gradients. */
+static double block_contrast(const unsigned char *img, int w, int bx, int by, int *dir)
+{
+    double sum = 0, sq = 0, gxx = 0, gxy = 0, angle;
+    int x, y, n = BLOCK * BLOCK;
+    for (y = by * BLOCK; y < by * BLOCK + BLOCK; y++)
+        for (x = bx * BLOCK; x < bx * BLOCK + BLOCK; x++) {
+            double v = img[y * w + x], gx, gy;
+            sum += v;
+            sq += v * v;
+            if (x == bx * BLOCK || y == by * BLOCK) continue;
+            gx = v - img[y * w + x - 1];
+            gy = v - img[(y - 1) * w + x];
+            gxx += gx * gx - gy * gy;
+            gxy += 2 * gx * gy;
+        }
+    angle = 0.5 * atan2(gxy, gxx) + M_PI / 2;       /* 0 .. pi */
+    *dir = (int)(angle / (M_PI / 8)) % 8;
+    return sqrt(fmax(0, sq / n - (sum / n) * (sum / n)));
+}
+
+static int by_strength(const void *a, const void *b)
+{
+    return ((const point_t *)b)->strength - ((const point_t *)a)->strength;
+}
+
+/* Each block with ridge contrast is one feature point; the strongest first. */
 static int find_points(const unsigned char *img, int w, int h, point_t *pts, int max)
 {
-    return 0;
+    int bx, by, dir, n = 0;
+    for (by = 0; by < h / BLOCK; by++)
+        for (bx = 0; bx < w / BLOCK; bx++) {
+            double c = block_contrast(img, w, bx, by, &dir);
+            if (c >= RIDGE_CONTRAST && n < max) {
+                point_t p = { bx * BLOCK + BLOCK / 2, by * BLOCK + BLOCK / 2, dir, (int)c };
+                pts[n++] = p;
+            }
+        }
+    qsort(pts, n, sizeof *pts, by_strength);
+    return n;
+}
+
+/* The image's quality, 0 to 100: the share of its blocks that have ridge contrast. */
+static int image_quality(const unsigned char *img, int w, int h)
+{
+    point_t pts[4096];
+    int blocks = (w / BLOCK) * (h / BLOCK);
+    return blocks > 0 ? 100 * find_points(img, w, h, pts, 4096) / blocks : 0;
+}
+
+/* Template: "UFST", type (2 bytes), point count (2 bytes), then 4 bytes a point: block column, block row, direction, strength. */
+static int extract(const unsigned char *img, int w, int h, int type, int bound, unsigned char *tpl, int *size, int *quality)
+{
+    point_t pts[4096];
+    int i, n = find_points(img, w, h, pts, 4096);
+    if (n < MIN_POINTS) return UFS_ERR_NOT_GOOD_IMAGE;
+    if (bound < TEMPLATE_HEADER + 4 * MIN_POINTS) return UFS_ERR_INVALID_PARAMETERS;
+    if (n > (bound - TEMPLATE_HEADER) / 4) n = (bound - TEMPLATE_HEADER) / 4;
+    memcpy(tpl, "UFST", 4);
+    tpl[4] = type & 255;
+    tpl[5] = type >> 8;
+    tpl[6] = n & 255;
+    tpl[7] = n >> 8;
+    for (i = 0; i < n; i++) {
+        unsigned char *p = tpl + TEMPLATE_HEADER + 4 * i;
+        p[0] = pts[i].x / BLOCK;
+        p[1] = pts[i].y / BLOCK;
+        p[2] = pts[i].dir;
+        p[3] = pts[i].strength > 255 ? 255 : pts[i].strength;
+    }
+    *size = TEMPLATE_HEADER + 4 * n;
+    if (quality) *quality = image_quality(img, w, h);
+    return UFS_OK;
+}
+
+/* The point count of a template, or -1 when the bytes are not one. */
+static int template_points(const unsigned char *tpl, int size)
+{
+    int n;
+    if (!tpl || size < TEMPLATE_HEADER || memcmp(tpl, "UFST", 4)) return -1;
+    n = tpl[6] | tpl[7] << 8;
+    return size == TEMPLATE_HEADER + 4 * n ? n : -1;
+}
+
+static int template_type(const unsigned char *tpl)
+{
+    return tpl[4] | tpl[5] << 8;
+}
+
+/* Match score, 0 to 100: the share of points that both templates hold (same block, same direction). */
+static int match_score(const unsigned char *a, int asize, const unsigned char *b, int bsize)
+{
+    int i, j, m = 0, na = template_points(a, asize), nb = template_points(b, bsize);
+    if (na <= 0 || nb <= 0) return 0;
+    for (i = 0; i < na; i++)
+        for (j = 0; j < nb; j++)
+            if (!memcmp(a + TEMPLATE_HEADER + 4 * i, b + TEMPLATE_HEADER + 4 * j, 3)) { m++; break; }
+    return 100 * m / (na > nb ? na : nb);
+}
+
+int UFS_Extract(void *hScanner, unsigned char *Template, int *TemplateSize, int *nEnrollQuality)
+{
+    SCANNER(hScanner);
+    RETURN(extract(s->buf, s->width, s->height, s->template_type, *int_param(s, 302), Template, TemplateSize, nEnrollQuality));
+}
+
+int UFS_ExtractEx(void *hScanner, int nBufferSize, unsigned char *Template, int *TemplateSize, int *nEnrollQuality)
+{
+    SCANNER(hScanner);
+    RETURN(extract(s->buf, s->width, s->height, s->template_type, nBufferSize, Template, TemplateSize, nEnrollQuality));
+}
+
+int UFS_GetFeatureNumber(void *hScanner, const unsigned char *Template, int TemplateSize, int *nFeatureNumber)
+{
+    int n;
+    SCANNER(hScanner);
+    if ((n = template_points(Template, TemplateSize)) < 0) RETURN(UFS_ERR_UNKNOWN_TEMPLATE_FORMAT);
+    *nFeatureNumber = n;
+    RETURN(UFS_OK);
+}
+
+/* Copies out the templates that agree best with the others. */
+static int select_templates(int bound, unsigned char **in, const int *in_size, int nin, unsigned char **out, int *out_size, int nout)
+{
+    int i, j, k, agree[64], taken[64] = { 0 };
+    if (nin < 1 || nin > 64 || nout < 1 || nout > nin) return UFS_ERR_INVALID_PARAMETERS;
+    for (i = 0; i < nin; i++) {
+        if (template_points(in[i], in_size[i]) < 0) return UFS_ERR_UNKNOWN_TEMPLATE_FORMAT;
+        if (in_size[i] > bound) return UFS_ERR_INVALID_PARAMETERS;
+    }
+    for (i = 0; i < nin; i++)
+        for (agree[i] = 0, j = 0; j < nin; j++)
+            if (j != i) agree[i] += match_score(in[i], in_size[i], in[j], in_size[j]);
+    for (k = 0; k < nout; k++) {
+        int best = -1;
+        for (i = 0; i < nin; i++)
+            if (!taken[i] && (best < 0 || agree[i] > agree[best])) best = i;
+        taken[best] = 1;
+        memcpy(out[k], in[best], in_size[best]);
+        out_size[k] = in_size[best];
+    }
+    return UFS_OK;
+}
+
+int UFS_SelectTemplate(void *hScanner, unsigned char **ppTemplateInput, int *pnTemplateInputSize, int nTemplateInputNum, unsigned char **ppTemplateOutput, int *pnTemplateOutputSize, int nTemplateOutputNum)
+{
+    SCANNER(hScanner);
+    RETURN(select_templates(1 << 30, ppTemplateInput, pnTemplateInputSize, nTemplateInputNum, ppTemplateOutput, pnTemplateOutputSize, nTemplateOutputNum));
+}
+
+int UFS_SelectTemplateEx(void *hScanner, int nBufferSize, unsigned char **ppTemplateInput, int *pnTemplateInputSize, int nTemplateInputNum, unsigned char **ppTemplateOutput, int *pnTemplateOutputSize, int nTemplateOutputNum)
+{
+    SCANNER(hScanner);
+    RETURN(select_templates(nBufferSize, ppTemplateInput, pnTemplateInputSize, nTemplateInputNum, ppTemplateOutput, pnTemplateOutputSize, nTemplateOutputNum));
+}
+
+/* ---- Template encryption (AES from OpenSSL's libcrypto) ---- */
+
+static const unsigned char default_key[16] = { 'U', 'F', 'S', '-', 's', 't', 'a', 'n', 'd', '-', 'i', 'n', '-', 'k', 'e', 'y' };
+
+/* One AES pass; gives the output length, or -1. */
+static int aes(const EVP_CIPHER *cipher, const unsigned char *key, const unsigned char *iv, int padding, int encrypt, const unsigned char *in, int n, unsigned char *out)
+{
+    EVP_CIPHER_CTX *ctx = EVP_CIPHER_CTX_new();
+    int len = -1, last;
+    if (ctx && EVP_CipherInit_ex(ctx, cipher, NULL, key, iv, encrypt) && EVP_CIPHER_CTX_set_padding(ctx, padding)
+        && EVP_CipherUpdate(ctx, out, &len, in, n) && EVP_CipherFinal_ex(ctx, out + len, &last))
+        len += last;
+    else
+        len = -1;
+    EVP_CIPHER_CTX_free(ctx);
+    return len;
+}
+
+/* PCBC on single-block AES calls, with PKCS#7 padding. */
+static int pcbc(const unsigned char *key, int key_len, const unsigned char *iv, int encrypt, const unsigned char *in, int n, unsigned char *out)
+{
+    const EVP_CIPHER *ecb = key_len == 32 ? EVP_aes_256_ecb() : EVP_aes_128_ecb();
+    unsigned char v[16], block[16];
+    int i, k, len = encrypt ? (n / 16 + 1) * 16 : n;
+    if (len % 16 || len == 0) return -1;
+    memcpy(v, iv, 16);
+    for (k = 0; k < len; k += 16) {
+        if (encrypt) {
+            for (i = 0; i < 16; i++) block[i] = (k + i < n ? in[k + i] : len - n) ^ v[i];
+            if (aes(ecb, key, NULL, 0, 1, block, 16, out + k) != 16) return -1;
+            for (i = 0; i < 16; i++) v[i] = (block[i] ^ v[i]) ^ out[k + i];
+        } else {
+            if (aes(ecb, key, NULL, 0, 0, in + k, 16, block) != 16) return -1;
+            for (i = 0; i < 16; i++) { out[k + i] = block[i] ^ v[i]; v[i] = out[k + i] ^ in[k + i]; }
+        }
+    }
+    if (!encrypt) {
+        int pad = out[len - 1];
+        if (pad < 1 || pad > 16) return -1;
+        len -= pad;
+    }
+    return len;
+}
+
+static int crypt_template(scanner_t *s, int encrypt, const unsigned char *in, int n, unsigned char *out, int *out_size)
+{
+    int big = s->enc_key_len == 32, len;
+    const EVP_CIPHER *cipher;
+    unsigned char *tmp;
+    if (!in || !out || !out_size || n <= 0) return UFS_ERR_INVALID_PARAMETERS;
+    switch (s->enc_mode) {
+    case 2: cipher = big ? EVP_aes_256_cbc() : EVP_aes_128_cbc(); break;
+    case 4: cipher = big ? EVP_aes_256_ctr() : EVP_aes_128_ctr(); break;
+    case 5: cipher = big ? EVP_aes_256_ofb() : EVP_aes_128_ofb(); break;
+    case 6: cipher = big ? EVP_aes_256_cfb128() : EVP_aes_128_cfb128(); break;
+    default: cipher = big ? EVP_aes_256_ecb() : EVP_aes_128_ecb(); break;
+    }
+    tmp = malloc(n + 32);
+    if (s->enc_key_len == 0) memcpy(tmp, in, len = n);
+    else if (s->enc_mode == 3) len = pcbc(s->enc_key, s->enc_key_len, s->enc_iv, encrypt, in, n, tmp);
+    else len = aes(cipher, s->enc_key, s->enc_iv, 1, encrypt, in, n, tmp);
+    if (len < 0 || len > *out_size) {
+        free(tmp);
+        return UFS_ERR_INVALID_PARAMETERS;
+    }
+    memcpy(out, tmp, len);
+    *out_size = len;
+    free(tmp);
+    return UFS_OK;
+}
+
+int UFS_SetEncryptionKey(void *hScanner, const unsigned char *pKey)
+{
+    SCANNER(hScanner);
+    s->enc_mode = 0;
+    s->enc_key_len = pKey ? 32 : 0;
+    if (pKey) memcpy(s->enc_key, pKey, 32);
+    memset(s->enc_iv, 0, 16);
+    RETURN(UFS_OK);
+}
+
+int UFS_SetEncryptionKeyEx(void *hScanner, int nAESBlockMode, const unsigned char *pKey, const unsigned char *pInitialVector)
+{
+    SCANNER(hScanner);
+    if (nAESBlockMode < 0 || nAESBlockMode > 6) RETURN(UFS_ERR_INVALID_PARAMETERS);
+    s->enc_mode = nAESBlockMode;
+    s->enc_key_len = pKey ? 32 : 16;
+    memcpy(s->enc_key, pKey ? pKey : default_key, s->enc_key_len);
+    if (pInitialVector) memcpy(s->enc_iv, pInitialVector, 16);
+    else memset(s->enc_iv, 0, 16);
+    RETURN(UFS_OK);
+}
+
+int UFS_EncryptTemplate(void *hScanner, const unsigned char *pTemplateInput, int nTemplateInputSize, unsigned char *pTemplateOutput, int *pnTemplateOutputSize)
+{
+    SCANNER(hScanner);
+    RETURN(crypt_template(s, 1, pTemplateInput, nTemplateInputSize, pTemplateOutput, pnTemplateOutputSize));
+}
+
+int UFS_DecryptTemplate(void *hScanner, const unsigned char *pTemplateInput, int nTemplateInputSize, unsigned char *pTemplateOutput, int *pnTemplateOutputSize)
+{
+    SCANNER(hScanner);
+    RETURN(crypt_template(s, 0, pTemplateInput, nTemplateInputSize, pTemplateOutput, pnTemplateOutputSize));
 }
