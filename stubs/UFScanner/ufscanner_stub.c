@@ -18,6 +18,7 @@
 #include <stdlib.h>
 #include <string.h>
 #include <unistd.h>
+#include <zlib.h>
 
 #define UFS_OK 0
 #define UFS_ERROR -1
@@ -934,4 +935,229 @@ int UFS_DecryptTemplate(void *hScanner, const unsigned char *pTemplateInput, int
 {
     SCANNER(hScanner);
     RETURN(crypt_template(s, 0, pTemplateInput, nTemplateInputSize, pTemplateOutput, pnTemplateOutputSize));
+}
+
+/* ---- Finger image records: ISO/IEC 19794-4 and ANSI/INCITS 381, uncompressed ---- */
+
+static unsigned char *put_be(unsigned char *p, unsigned long v, int bytes)
+{
+    while (bytes--) *p++ = (unsigned char)(v >> (8 * bytes));
+    return p;
+}
+
+/* General header, then one finger image header, then the 8-bit pixels. ANSI adds the CBEFF product identifier. */
+static int write_record(unsigned char *out, const unsigned char *pix, int w, int h, int resolution, int finger, int version, int ansi)
+{
+    int header = ansi ? 36 : 32, size = header + 14 + w * h;
+    unsigned char *p = out;
+    memcpy(p, "FIR", 4);
+    memcpy(p + 4, version ? "020" : "010", 4);
+    p = put_be(p + 8, size, 6);
+    if (ansi) p = put_be(p, 0, 4);              /* CBEFF product identifier */
+    p = put_be(p, 0, 2);                        /* capture device */
+    p = put_be(p, 31, 2);                       /* image acquisition level */
+    *p++ = 1;                                   /* fingers */
+    *p++ = 1;                                   /* scale units: pixels per inch */
+    p = put_be(p, resolution, 2);
+    p = put_be(p, resolution, 2);
+    p = put_be(p, resolution, 2);
+    p = put_be(p, resolution, 2);
+    *p++ = 8;                                   /* pixel depth */
+    *p++ = 0;                                   /* compression: none */
+    p = put_be(p, 0, 2);
+    p = put_be(p, 14 + w * h, 4);               /* finger image header and data */
+    *p++ = finger;
+    *p++ = 1;                                   /* views */
+    *p++ = 1;                                   /* view number */
+    *p++ = image_quality(pix, w, h);
+    *p++ = 0;                                   /* impression: live-scan plain */
+    p = put_be(p, w, 2);
+    p = put_be(p, h, 2);
+    *p++ = 0;
+    memcpy(p, pix, (size_t)w * h);
+    return size;
+}
+
+static int save_record(const char *name, scanner_t *s, int ansi)
+{
+    unsigned char *rec = malloc(36 + 14 + (size_t)s->width * s->height);
+    int st = save_file(name, rec, write_record(rec, s->buf, s->width, s->height, s->resolution, 0, 0, ansi));
+    free(rec);
+    return st;
+}
+
+int UFS_SaveCaptureImageBufferTo19794_4(void *hScanner, const char *szFileName)
+{
+    SCANNER(hScanner);
+    RETURN(save_record(szFileName, s, 0));
+}
+
+int UFS_SaveCaptureImageBufferTo38104(void *hScanner, const char *szFileName)
+{
+    SCANNER(hScanner);
+    RETURN(save_record(szFileName, s, 1));
+}
+
+int UFS_GetCaptureImageBufferTo19794_4ImageBuffer(void *hScanner, unsigned char *ImageData, int *nImageDataLength)
+{
+    SCANNER(hScanner);
+    *nImageDataLength = write_record(ImageData, s->buf, s->width, s->height, s->resolution, 0, 0, 0);
+    RETURN(UFS_OK);
+}
+
+int UFS_GetCaptureImageBufferTo19794_4ImageBufferEx(void *hScanner, const unsigned char *inputImage, int inputImageLength, int inputImageWidth, int inputImageHeight,
+    int fingerPosition, int compressionMode, int version, unsigned char *ImageData, int *nImageDataLength)
+{
+    SCANNER(hScanner);
+    if (compressionMode != 0) RETURN(UFS_ERR_NOT_SUPPORTED);
+    if (!inputImage || inputImageWidth <= 0 || inputImageHeight <= 0 || inputImageLength < inputImageWidth * inputImageHeight || fingerPosition < 0 || fingerPosition > 255)
+        RETURN(UFS_ERR_INVALID_PARAMETERS);
+    *nImageDataLength = write_record(ImageData, inputImage, inputImageWidth, inputImageHeight, s->resolution, fingerPosition, version, 0);
+    RETURN(UFS_OK);
+}
+
+/* ---- WSQ-like container: FF A0, frame header, quantised and deflated pixels, FF A1 ---- */
+
+#define WSQ_HEADER 13
+
+static int wsq_step(float ratio)
+{
+    int step = (int)(2.0f / ratio + 0.5f);
+    return step < 1 ? 1 : step > 64 ? 64 : step;
+}
+
+/* Resamples the image to nw x nh (nearest pixel). */
+static unsigned char *resample(const unsigned char *pix, int w, int h, int nw, int nh)
+{
+    unsigned char *out = malloc((size_t)nw * nh);
+    int x, y;
+    for (y = 0; y < nh; y++)
+        for (x = 0; x < nw; x++) out[y * nw + x] = pix[(size_t)(y * h / nh) * w + x * w / nw];
+    return out;
+}
+
+static int wsq_bound(int w, int h)
+{
+    return WSQ_HEADER + 2 + (int)compressBound((uLong)w * h);
+}
+
+/* Gives the container's size, or -1. */
+static int write_wsq(unsigned char *out, const unsigned char *pix, int w, int h, float ratio)
+{
+    int i, step = wsq_step(ratio);
+    uLongf len = compressBound((uLong)w * h);
+    unsigned char *q = malloc((size_t)w * h), *p = out;
+    for (i = 0; i < w * h; i++) q[i] = pix[i] / step;
+    i = compress2(out + WSQ_HEADER, &len, q, (uLong)w * h, 9);
+    free(q);
+    if (i != Z_OK) return -1;
+    *p++ = 0xFF; *p++ = 0xA0;
+    *p++ = 0xFF; *p++ = 0xA2;
+    p = put_be(p, w, 2);
+    p = put_be(p, h, 2);
+    *p++ = step;
+    put_be(p, len, 4);
+    out[WSQ_HEADER + len] = 0xFF;
+    out[WSQ_HEADER + len + 1] = 0xA1;
+    return WSQ_HEADER + (int)len + 2;
+}
+
+static int get_wsq(scanner_t *s, const unsigned char *pix, float ratio, int nw, int nh, unsigned char *out, int *out_len, const char *name)
+{
+    unsigned char *img = (nw == s->width && nh == s->height) ? (unsigned char *)pix : resample(pix, s->width, s->height, nw, nh);
+    unsigned char *tmp = out ? out : malloc(wsq_bound(nw, nh));
+    int len = write_wsq(tmp, img, nw, nh, ratio), st = len < 0 ? UFS_ERROR : UFS_OK;
+    if (st == UFS_OK && out_len) *out_len = len;
+    if (st == UFS_OK && name) st = save_file(name, tmp, len);
+    if (img != pix) free(img);
+    if (tmp != out) free(tmp);
+    return st;
+}
+
+#define WSQ_ARGS(ratio, w, h) if (ratio <= 0 || w <= 0 || h <= 0) RETURN(UFS_ERR_INVALID_PARAMETERS)
+
+int UFS_GetCaptureImageBufferToWSQImageBuffer(void *hScanner, float ratio, unsigned char *wsqData, int *wsqDataLen)
+{
+    SCANNER(hScanner);
+    WSQ_ARGS(ratio, 1, 1);
+    RETURN(get_wsq(s, s->buf, ratio, s->width, s->height, wsqData, wsqDataLen, NULL));
+}
+
+int UFS_GetCaptureImageBufferToWSQImageBufferVar(void *hScanner, float ratio, unsigned char *ImageData, int *wsqDataLen, int nImageWidth, int nImageHeight)
+{
+    SCANNER(hScanner);
+    WSQ_ARGS(ratio, nImageWidth, nImageHeight);
+    RETURN(get_wsq(s, s->buf, ratio, nImageWidth, nImageHeight, ImageData, wsqDataLen, NULL));
+}
+
+int UFS_SaveCaptureImageBufferToWSQ(void *hScanner, float ratio, const char *szFileName)
+{
+    SCANNER(hScanner);
+    WSQ_ARGS(ratio, 1, 1);
+    RETURN(get_wsq(s, s->buf, ratio, s->width, s->height, NULL, NULL, szFileName));
+}
+
+int UFS_SaveCaptureImageBufferToWSQVar(void *hScanner, float ratio, const char *szFileName, int nWidth, int nHeight)
+{
+    SCANNER(hScanner);
+    WSQ_ARGS(ratio, nWidth, nHeight);
+    RETURN(get_wsq(s, s->buf, ratio, nWidth, nHeight, NULL, NULL, szFileName));
+}
+
+/* Reverses write_wsq into an 8-bit grey BMP; gives its size, or -1 when the bytes are not such a container. */
+static int wsq_to_bmp(const unsigned char *wsq, int len, unsigned char **bmp)
+{
+    int w, h, step, i;
+    uLongf data, n;
+    unsigned char *pix;
+    if (!wsq || len < WSQ_HEADER + 2 || memcmp(wsq, "\xFF\xA0\xFF\xA2", 4) || wsq[len - 2] != 0xFF || wsq[len - 1] != 0xA1) return -1;
+    w = wsq[4] << 8 | wsq[5];
+    h = wsq[6] << 8 | wsq[7];
+    step = wsq[8];
+    data = (uLongf)wsq[9] << 24 | wsq[10] << 16 | wsq[11] << 8 | wsq[12];
+    if (w == 0 || h == 0 || step == 0 || data != (uLongf)len - WSQ_HEADER - 2) return -1;
+    n = (uLongf)w * h;
+    pix = malloc(n);
+    if (uncompress(pix, &n, wsq + WSQ_HEADER, data) != Z_OK || n != (uLongf)w * h) {
+        free(pix);
+        return -1;
+    }
+    for (i = 0; i < w * h; i++) pix[i] = pix[i] * step + step / 2 > 255 ? 255 : pix[i] * step + step / 2;
+    *bmp = malloc(bmp_size(w, h));
+    i = write_bmp(*bmp, pix, w, h);
+    free(pix);
+    return i;
+}
+
+int UFS_DecompressWSQBMP(void *hScanner, const char *wsqFile, const char *bmpFile)
+{
+    FILE *f;
+    unsigned char *wsq, *bmp;
+    long len;
+    int size, st = UFS_ERR_INVALID_PARAMETERS;
+    SCANNER(hScanner);
+    if (!wsqFile || !(f = fopen(wsqFile, "rb"))) RETURN(UFS_ERR_INVALID_PARAMETERS);
+    fseek(f, 0, SEEK_END);
+    len = ftell(f);
+    rewind(f);
+    wsq = malloc(len > 0 ? len : 1);
+    if (fread(wsq, 1, len, f) == (size_t)len && (size = wsq_to_bmp(wsq, (int)len, &bmp)) >= 0) {
+        st = save_file(bmpFile, bmp, size);
+        free(bmp);
+    }
+    fclose(f);
+    free(wsq);
+    RETURN(st);
+}
+
+int UFS_DecompressWSQBMPMem(void *hScanner, const unsigned char *wsqBuffer, int wsqBufferLen, unsigned char *bmpBuffer, int *bmpBufferLen)
+{
+    unsigned char *bmp;
+    int size;
+    SCANNER(hScanner);
+    if (!bmpBuffer || (size = wsq_to_bmp(wsqBuffer, wsqBufferLen, &bmp)) < 0) RETURN(UFS_ERR_INVALID_PARAMETERS);
+    memcpy(bmpBuffer, bmp, size);
+    *bmpBufferLen = size;
+    free(bmp);
+    RETURN(UFS_OK);
 }
