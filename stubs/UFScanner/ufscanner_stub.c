@@ -59,6 +59,7 @@ typedef struct {
     int capture_once;                   /* auto capture: one frame, then stop */
     capture_proc capture_cb;
     void *capture_param;
+    int lfd_score;                      /* liveness score of the last capture */
     int enc_mode, enc_key_len;          /* template encryption; key length 0: none */
     unsigned char enc_key[32], enc_iv[16];
 } scanner_t;
@@ -439,11 +440,14 @@ int UFS_GetCaptureImageBufferInfo(void *hScanner, int *nWidth, int *nHeight, int
 
 /* ---- Capture ---- */
 
+static int lfd_score(const unsigned char *img, int w, int h);
+
 /* Takes the scanner's next image into the capture buffer; none left: no finger on the sensor. */
 static int take_image(scanner_t *s)
 {
     if (s->next >= s->nimages) return UFS_ERR_CAPTURE_TIMEOUT;
     memcpy(s->buf, s->images[s->next++], (size_t)s->width * s->height);
+    s->lfd_score = lfd_score(s->buf, s->width, s->height);
     return UFS_OK;
 }
 
@@ -1160,4 +1164,84 @@ int UFS_DecompressWSQBMPMem(void *hScanner, const unsigned char *wsqBuffer, int 
     *bmpBufferLen = size;
     free(bmp);
     RETURN(UFS_OK);
+}
+
+/* ---- Quality and liveness (a plain stand-in for the maker's liveness detection) ---- */
+
+/* 0 to 100 from the ridge contrast of the blocks that are not flat: a flat, low-contrast copy scores low. */
+static int lfd_score(const unsigned char *img, int w, int h)
+{
+    double sum = 0, c;
+    int bx, by, dir, n = 0;
+    for (by = 0; by < h / BLOCK; by++)
+        for (bx = 0; bx < w / BLOCK; bx++)
+            if ((c = block_contrast(img, w, bx, by, &dir)) > 1) {
+                sum += c;
+                n++;
+            }
+    return n == 0 ? 0 : sum / n >= 50 ? 100 : (int)(2 * sum / n);
+}
+
+int UFS_GetFPQuality(void *hScanner, const unsigned char *pFPImage, int nWidth, int nHeight, int *pnFPQuality)
+{
+    SCANNER(hScanner);
+    if (!pFPImage || nWidth <= 0 || nHeight <= 0) RETURN(UFS_ERR_INVALID_PARAMETERS);
+    *pnFPQuality = image_quality(pFPImage, nWidth, nHeight);
+    RETURN(UFS_OK);
+}
+
+int UFS_GetLFDScore(void *hScanner, const unsigned char *pRAWImg, int nWidth, int nHeight, int *nScore)
+{
+    SCANNER(hScanner);
+    if (!pRAWImg || nWidth <= 0 || nHeight <= 0) RETURN(UFS_ERR_INVALID_PARAMETERS);
+    *nScore = lfd_score(pRAWImg, nWidth, nHeight);
+    RETURN(UFS_OK);
+}
+
+/* The score that a live finger reaches at a fake-finger detection level. */
+static int lfd_threshold(int level)
+{
+    return level >= 7 ? 90 : 20 + 10 * level;
+}
+
+int UFS_GetLFDResult(void *hScanner, int *bIsFakeFinger)
+{
+    int level;
+    SCANNER(hScanner);
+    level = *int_param(s, 312);
+    *bIsFakeFinger = level > 0 && s->lfd_score < lfd_threshold(level);
+    RETURN(UFS_OK);
+}
+
+/* ---- Error strings ---- */
+
+static const struct { int status; const char *text; } errors[] = {
+    { 0, "Success" }, { -1, "General error" }, { -10, "Device does not respond" }, { -11, "Capture timed out" },
+    { -12, "USB timed out" }, { -101, "No license" }, { -102, "License does not match" }, { -103, "License expired" },
+    { -111, "Not supported" }, { -112, "Invalid parameters" }, { -120, "Unknown template format" },
+    { -121, "Invalid encryption" }, { -122, "Invalid mode" }, { -123, "Sensor is dirty" },
+    { -201, "Already initialized" }, { -202, "Not initialized" }, { -203, "Too many devices" },
+    { -204, "Cannot load the scanner library" }, { -211, "Capture is running" }, { -212, "Capture failed" },
+    { -221, "Fake finger detected" }, { -231, "Finger is on the sensor" }, { -241, "Timed out" },
+    { -301, "Image quality is not good enough" }, { -302, "Extraction failed" }, { -351, "Core not detected" },
+    { -352, "Move the finger right" }, { -353, "Move the finger right and down" }, { -354, "Move the finger down" },
+    { -355, "Move the finger left and down" }, { -356, "Move the finger left" }, { -357, "Move the finger left and up" },
+    { -358, "Move the finger up" }, { -359, "Move the finger right and up" }, { -401, "Finger is too far right" },
+    { -402, "Finger is too far left" }, { -403, "Finger is too far up" }, { -404, "Finger is too far down" },
+    { -405, "Only the finger tip is on the sensor" }, { -500, "ID not found" }, { -501, "No match found" },
+    { -502, "Not identical" }, { -510, "Cannot enroll" }, { -511, "No data" }, { -520, "Not authorized" },
+    { -530, "Device buffer is not ready" }, { -540, "Device is busy" }, { -600, "Secure mode is not supported" },
+};
+
+int UFS_GetErrorString(int res, char *szErrorString)
+{
+    size_t i;
+    if (!szErrorString) return UFS_ERR_INVALID_PARAMETERS;
+    for (i = 0; i < sizeof errors / sizeof errors[0]; i++)
+        if (errors[i].status == res) {
+            snprintf(szErrorString, 128, "%s", errors[i].text);
+            return UFS_OK;
+        }
+    strcpy(szErrorString, "Unknown error");
+    return UFS_ERR_INVALID_PARAMETERS;
 }

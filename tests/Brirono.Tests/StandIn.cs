@@ -28,13 +28,13 @@ namespace Brirono.Tests
             return this;
         }
 
-        // Creates a scanner folder whose images are the fingers given, in that order.
+        // Creates a scanner folder whose images are the fingers given, in that order; a finger below 0 is a low-contrast copy.
         public string AddScanner(string id, params int[] fingers)
         {
             string dir = Path.Combine(Root, id);
             Directory.CreateDirectory(dir);
             for (int i = 0; i < fingers.Length; i++)
-                WritePgm(Path.Combine(dir, "img" + i.ToString("D2") + ".pgm"), Finger(fingers[i]), W, H);
+                WritePgm(Path.Combine(dir, "img" + i.ToString("D2") + ".pgm"), Finger(Math.Abs(fingers[i]), fingers[i] < 0 ? 8 : 110), W, H);
             return dir;
         }
 
@@ -64,7 +64,7 @@ namespace Brirono.Tests
                 for (int x = 0; x < W; x++)
                 {
                     double dx = (x - W / 2.0) / (W * 0.45), dy = (y - H / 2.0) / (H * 0.48);
-                    if (dx * dx + dy * dy > 1) { img[y * W + x] = 255; continue; }
+                    if (dx * dx + dy * dy > 1) { img[y * W + x] = (byte)Math.Min(255, 128 + 2 * contrast); continue; }
                     double a = turn * Math.Atan2(y - cy, x - cx) + finger, d = (x - cx) * Math.Cos(a) + (y - cy) * Math.Sin(a);
                     img[y * W + x] = (byte)(128 + contrast * Math.Sin(d * 0.8 + 0.02 * (x * y % 7)));
                 }
