@@ -30,6 +30,7 @@
 #define UFS_ERR_NOT_INITIALIZED -202
 #define UFS_ERR_CAPTURE_RUNNING -211
 #define UFS_ERR_NOT_GOOD_IMAGE -301
+#define UFS_ERR_NO_MATCH_FOUND -501
 
 #define MAX_SCANNERS 16
 #define MAX_PATH_LEN 1024
@@ -1244,4 +1245,120 @@ int UFS_GetErrorString(int res, char *szErrorString)
         }
     strcpy(szErrorString, "Unknown error");
     return UFS_ERR_INVALID_PARAMETERS;
+}
+
+/* ---- The SDK's own UI calls: no window here; each call works on the scanner's next images at once ---- */
+
+#define MAX_ENROLL 20
+#define UI_TEMPLATE_SIZE 2048
+
+typedef struct { int level, quality, fingers, per_finger; } options_t;
+
+/* Options as UFScanner.PackOptions packs them; 0 in a field: the scanner's own setting. */
+static options_t read_options(scanner_t *s, int nOptions)
+{
+    options_t o;
+    o.level = (nOptions & 0xF) ? (nOptions & 0xF) - 1 : *int_param(s, 410);
+    o.quality = (nOptions >> 4) & 0xFF;
+    o.fingers = (nOptions >> 12) & 0xF ? (nOptions >> 12) & 0xF : 1;
+    o.per_finger = (nOptions >> 16) & 0xF ? (nOptions >> 16) & 0xF : 1;
+    return o;
+}
+
+/* The score that two templates of one finger reach at a security level. */
+static int match_threshold(int level)
+{
+    return level <= 0 ? 10 : level >= 7 ? 80 : 10 + 10 * level;
+}
+
+static void save_ui_image(scanner_t *s, const char *dir, const char *name)
+{
+    char path[MAX_PATH_LEN + 64];
+    if (!dir) return;
+    snprintf(path, sizeof path, "%s/%s.bmp", dir, name);
+    save_bmp(path, s->buf, s->width, s->height);
+}
+
+int UFS_EnrollUI(void *hScanner, int nTimeout, int nOptions, unsigned char *pUF_FIR_Buf, int *pUF_FIR_Buf_Len, unsigned char *pISO_FIR_Buf, int *pISO_FIR_Buf_Len,
+    const char *pImages_Path, unsigned char *pImages_buf, int *pImages_Buf_Len)
+{
+    int k = 0, total, uf = 0, iso = 0, images = 0, st = UFS_OK, size = 0;
+    options_t o;
+    SCANNER(hScanner);
+    if (!pUF_FIR_Buf || !pUF_FIR_Buf_Len || !pISO_FIR_Buf || !pISO_FIR_Buf_Len) RETURN(UFS_ERR_INVALID_PARAMETERS);
+    o = read_options(s, nOptions);
+    total = o.fingers * o.per_finger > MAX_ENROLL ? MAX_ENROLL : o.fingers * o.per_finger;
+    memset(pUF_FIR_Buf_Len, 0, MAX_ENROLL * sizeof(int));
+    memset(pISO_FIR_Buf_Len, 0, MAX_ENROLL * sizeof(int));
+    if (pImages_Buf_Len) memset(pImages_Buf_Len, 0, MAX_ENROLL * sizeof(int));
+    while (k < total) {
+        char name[32];
+        if ((st = take_image(s)) != UFS_OK) break;
+        if (image_quality(s->buf, s->width, s->height) < o.quality
+            || extract(s->buf, s->width, s->height, 2001, UI_TEMPLATE_SIZE, pUF_FIR_Buf + uf, &pUF_FIR_Buf_Len[k], NULL) != UFS_OK)
+            continue;
+        extract(s->buf, s->width, s->height, 2002, UI_TEMPLATE_SIZE, pISO_FIR_Buf + iso, &pISO_FIR_Buf_Len[k], NULL);
+        uf += pUF_FIR_Buf_Len[k];
+        iso += pISO_FIR_Buf_Len[k];
+        snprintf(name, sizeof name, "finger%d_%d", k / o.per_finger + 1, k % o.per_finger + 1);
+        save_ui_image(s, pImages_Path, name);
+        if (pImages_buf && pImages_Buf_Len) {
+            size = s->width * s->height;
+            memcpy(pImages_buf + images, s->buf, size);
+            pImages_Buf_Len[k] = size;
+            images += size;
+        }
+        k++;
+    }
+    RETURN(st);
+}
+
+int UFS_VerifyUI(void *hScanner, int nTimeout, int nOptions, int nFPTemplateType, const unsigned char *pFIR_Buf, const int *pFIR_Buf_Len, const char *pImage_Name, int *nFingerIndex)
+{
+    unsigned char captured[UI_TEMPLATE_SIZE];
+    int i, size, offset = 0, best = -1, best_score = -1, st;
+    options_t o;
+    SCANNER(hScanner);
+    *nFingerIndex = -1;
+    if (!pFIR_Buf || !pFIR_Buf_Len) RETURN(UFS_ERR_INVALID_PARAMETERS);
+    o = read_options(s, nOptions);
+    if ((st = take_image(s)) != UFS_OK) RETURN(st);
+    save_ui_image(s, pImage_Name, "verify");
+    if ((st = extract(s->buf, s->width, s->height, nFPTemplateType, UI_TEMPLATE_SIZE, captured, &size, NULL)) != UFS_OK) RETURN(st);
+    for (i = 0; i < MAX_ENROLL; offset += pFIR_Buf_Len[i] > 0 ? pFIR_Buf_Len[i] : 0, i++) {
+        const unsigned char *t = pFIR_Buf + offset;
+        int score;
+        if (pFIR_Buf_Len[i] <= 0 || template_points(t, pFIR_Buf_Len[i]) < 0 || template_type(t) != nFPTemplateType) continue;
+        score = match_score(captured, size, t, pFIR_Buf_Len[i]);
+        if (score >= match_threshold(o.level) && score > best_score) {
+            best = i;
+            best_score = score;
+        }
+    }
+    *nFingerIndex = best;
+    RETURN(best < 0 ? UFS_ERR_NO_MATCH_FOUND : UFS_OK);
+}
+
+int UFS_CaptureSingleUI(void *hScanner, int nTimeout, int nOptions, unsigned char *pImage_buf, int *nImage_width, int *nImage_height, const char *pImages_Path, int *nFingerQ)
+{
+    int st;
+    SCANNER(hScanner);
+    if (!pImage_buf) RETURN(UFS_ERR_INVALID_PARAMETERS);
+    if ((st = take_image(s)) != UFS_OK) RETURN(st);
+    memcpy(pImage_buf, s->buf, (size_t)s->width * s->height);
+    *nImage_width = s->width;
+    *nImage_height = s->height;
+    *nFingerQ = image_quality(s->buf, s->width, s->height);
+    RETURN(pImages_Path ? save_bmp(pImages_Path, s->buf, s->width, s->height) : UFS_OK);
+}
+
+int UFS_CaptureSingleUIEx(void *hScanner, int nTimeout, int nOptions, unsigned char *pCapture_buf, int *pnCaptured_Buf_Len, int *nFingerQ)
+{
+    int st;
+    SCANNER(hScanner);
+    if (!pCapture_buf || !pnCaptured_Buf_Len) RETURN(UFS_ERR_INVALID_PARAMETERS);
+    if ((st = take_image(s)) != UFS_OK) RETURN(st);
+    pnCaptured_Buf_Len[0] = write_bmp(pCapture_buf, s->buf, s->width, s->height);
+    *nFingerQ = image_quality(s->buf, s->width, s->height);
+    RETURN(UFS_OK);
 }
