@@ -31,6 +31,7 @@
 #define UFS_ERR_CAPTURE_RUNNING -211
 #define UFS_ERR_NOT_GOOD_IMAGE -301
 #define UFS_ERR_NO_MATCH_FOUND -501
+#define UFS_ERR_NO_DATA -511
 
 #define MAX_SCANNERS 16
 #define MAX_PATH_LEN 1024
@@ -63,6 +64,11 @@ typedef struct {
     int lfd_score;                      /* liveness score of the last capture */
     int enc_mode, enc_key_len;          /* template encryption; key length 0: none */
     unsigned char enc_key[32], enc_iv[16];
+    unsigned char *device_buf;          /* the device's own image buffer, template and template store */
+    unsigned char device_template[2048], stored_template[2048];
+    int device_template_len, stored_template_len, device_lfd_score;
+    int secure_mode;
+    unsigned char secure_key[32];
 } scanner_t;
 
 static pthread_mutex_t g_lock = PTHREAD_RECURSIVE_MUTEX_INITIALIZER_NP;
@@ -154,6 +160,8 @@ static void attach(scanner_t *s, const char *id)
     if (n >= 0) free(names);
     s->buf = malloc((size_t)s->width * s->height);
     memset(s->buf, 255, (size_t)s->width * s->height);
+    s->device_buf = malloc((size_t)s->width * s->height);
+    memset(s->device_buf, 255, (size_t)s->width * s->height);
     memcpy(s->params, int_param_defaults, sizeof s->params);
     strcpy(s->language, "English");
     s->template_type = 2001;
@@ -165,6 +173,7 @@ static void detach(scanner_t *s)
     for (i = 0; i < s->nimages; i++) free(s->images[i]);
     free(s->images);
     free(s->buf);
+    free(s->device_buf);
     memset(s, 0, sizeof *s);
 }
 
@@ -443,13 +452,19 @@ int UFS_GetCaptureImageBufferInfo(void *hScanner, int *nWidth, int *nHeight, int
 
 static int lfd_score(const unsigned char *img, int w, int h);
 
-/* Takes the scanner's next image into the capture buffer; none left: no finger on the sensor. */
-static int take_image(scanner_t *s)
+/* Takes the scanner's next image into a buffer, with its liveness score; none left: no finger on the sensor. */
+static int next_image(scanner_t *s, unsigned char *buf, int *score)
 {
     if (s->next >= s->nimages) return UFS_ERR_CAPTURE_TIMEOUT;
-    memcpy(s->buf, s->images[s->next++], (size_t)s->width * s->height);
-    s->lfd_score = lfd_score(s->buf, s->width, s->height);
+    memcpy(buf, s->images[s->next++], (size_t)s->width * s->height);
+    *score = lfd_score(buf, s->width, s->height);
     return UFS_OK;
+}
+
+/* Takes the scanner's next image into the capture buffer. */
+static int take_image(scanner_t *s)
+{
+    return next_image(s, s->buf, &s->lfd_score);
 }
 
 int UFS_CaptureSingleImage(void *hScanner)
@@ -1361,4 +1376,139 @@ int UFS_CaptureSingleUIEx(void *hScanner, int nTimeout, int nOptions, unsigned c
     pnCaptured_Buf_Len[0] = write_bmp(pCapture_buf, s->buf, s->width, s->height);
     *nFingerQ = image_quality(s->buf, s->width, s->height);
     RETURN(UFS_OK);
+}
+
+/* ---- On-device processing and secure data mode ---- */
+
+int UFS_CaptureSingleImageOnDevice(void *hScanner)
+{
+    SCANNER(hScanner);
+    RETURN(next_image(s, s->device_buf, &s->device_lfd_score));
+}
+
+int UFS_SendImageToDevice(void *hScanner, const unsigned char *imageBuffer, int width, int height, int imageFormat, int imageSize)
+{
+    SCANNER(hScanner);
+    if (imageFormat != 0) RETURN(UFS_ERR_NOT_SUPPORTED);
+    if (!imageBuffer || width != s->width || height != s->height || imageSize < width * height) RETURN(UFS_ERR_INVALID_PARAMETERS);
+    memcpy(s->device_buf, imageBuffer, (size_t)width * height);
+    s->device_lfd_score = lfd_score(s->device_buf, width, height);
+    RETURN(UFS_OK);
+}
+
+static int extract_on_device(scanner_t *s, unsigned char *tpl, int *size, int *quality)
+{
+    return extract(s->device_buf, s->width, s->height, s->device_template_type ? 2002 : 2001, *int_param(s, 319), tpl, size, quality);
+}
+
+int UFS_ExtractOnDevice(void *hScanner, unsigned char *pTemplate, int *pnTemplateSize, int *pnEnrollQuality)
+{
+    SCANNER(hScanner);
+    RETURN(extract_on_device(s, pTemplate, pnTemplateSize, pnEnrollQuality));
+}
+
+int UFS_ExtractBySendedDataOnDevice(void *hScanner)
+{
+    SCANNER(hScanner);
+    RETURN(extract_on_device(s, s->device_template, &s->device_template_len, NULL));
+}
+
+int UFS_SendTemplateToDevice(void *hScanner, const unsigned char *templateBuffer, int templateBufferSize, int templateType)
+{
+    SCANNER(hScanner);
+    if (template_points(templateBuffer, templateBufferSize) < 0 || templateBufferSize > (int)sizeof s->stored_template)
+        RETURN(UFS_ERR_UNKNOWN_TEMPLATE_FORMAT);
+    memcpy(s->stored_template, templateBuffer, templateBufferSize);
+    s->stored_template_len = templateBufferSize;
+    RETURN(UFS_OK);
+}
+
+int UFS_VerifyWithCaptureOnDevice(void *hScanner, int *bVerifySucceed)
+{
+    unsigned char captured[2048];
+    int size, st;
+    SCANNER(hScanner);
+    *bVerifySucceed = 0;
+    if (s->stored_template_len == 0) RETURN(UFS_ERR_NO_DATA);
+    if ((st = next_image(s, s->device_buf, &s->device_lfd_score)) != UFS_OK) RETURN(st);
+    if (extract(s->device_buf, s->width, s->height, 2001, sizeof captured, captured, &size, NULL) == UFS_OK)
+        *bVerifySucceed = match_score(captured, size, s->stored_template, s->stored_template_len) >= match_threshold(*int_param(s, 410));
+    RETURN(UFS_OK);
+}
+
+int UFS_GetLFDLastScoreFromDevice(void *hScanner, int *pnScore)
+{
+    SCANNER(hScanner);
+    *pnScore = s->device_lfd_score;
+    RETURN(UFS_OK);
+}
+
+/* Secure data: AES-256 in CTR mode with the secure key, so that an image keeps its length. */
+static int crypt_image(scanner_t *s, int encrypt, const unsigned char *in, int n, unsigned char *out, int *out_size)
+{
+    static const unsigned char iv[16];
+    int len;
+    if (!in || !out || n <= 0) return UFS_ERR_INVALID_PARAMETERS;
+    if ((len = aes(EVP_aes_256_ctr(), s->secure_key, iv, 0, encrypt, in, n, out)) < 0) return UFS_ERROR;
+    if (out_size) *out_size = len;
+    return UFS_OK;
+}
+
+int UFS_SetSecureDataMode(void *hScanner, const unsigned char *pKey, int mode)
+{
+    SCANNER(hScanner);
+    if (mode < 0 || mode > 3 || (mode != 0 && !pKey)) RETURN(UFS_ERR_INVALID_PARAMETERS);
+    if (pKey) memcpy(s->secure_key, pKey, 32);
+    s->secure_mode = mode;
+    RETURN(UFS_OK);
+}
+
+int UFS_GetSecureDataMode(void *hScanner, int *mode)
+{
+    SCANNER(hScanner);
+    *mode = s->secure_mode;
+    RETURN(UFS_OK);
+}
+
+int UFS_EncryptImage(void *hScanner, const unsigned char *imageInput, int imageInputSize, unsigned char *imageOutput, int *imageOutputSize)
+{
+    SCANNER(hScanner);
+    RETURN(crypt_image(s, 1, imageInput, imageInputSize, imageOutput, imageOutputSize));
+}
+
+int UFS_DecryptImage(void *hScanner, const unsigned char *imageInput, int imageInputSize, unsigned char *imageOutput, int *imageOutputSize)
+{
+    SCANNER(hScanner);
+    RETURN(crypt_image(s, 0, imageInput, imageInputSize, imageOutput, imageOutputSize));
+}
+
+int UFS_GetCaptureImageBufferFromDevice(void *hScanner, unsigned char *pImageData)
+{
+    int n;
+    SCANNER(hScanner);
+    n = s->width * s->height;
+    if (s->secure_mode != 0) RETURN(crypt_image(s, 1, s->device_buf, n, pImageData, NULL));
+    memcpy(pImageData, s->device_buf, n);
+    RETURN(UFS_OK);
+}
+
+int UFS_GetCaptureImageBufferToBMPImageBufferFromDevice(void *hScanner, unsigned char *pImageData, int *pImageDataLength)
+{
+    SCANNER(hScanner);
+    *pImageDataLength = write_bmp(pImageData, s->device_buf, s->width, s->height);
+    RETURN(UFS_OK);
+}
+
+int UFS_GetCaptureImageBufferTo19794_4ImageBufferFromDevice(void *hScanner, unsigned char *pImageData, int *pImageDataLength)
+{
+    SCANNER(hScanner);
+    *pImageDataLength = write_record(pImageData, s->device_buf, s->width, s->height, s->resolution, 0, 0, 0);
+    RETURN(UFS_OK);
+}
+
+int UFS_GetCaptureImageBufferToWSQImageBufferFromDevice(void *hScanner, float ratio, unsigned char *wsqData, int *wsqDataLen)
+{
+    SCANNER(hScanner);
+    WSQ_ARGS(ratio, 1, 1);
+    RETURN(get_wsq(s, s->device_buf, ratio, s->width, s->height, wsqData, wsqDataLen, NULL));
 }
