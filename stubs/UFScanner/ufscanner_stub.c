@@ -7,6 +7,11 @@
  * that the scanner captures, as 8-bit binary PGM (P5) files taken in name order, and
  * may hold a text file `device` with the lines type=, serial=, company= and resolution=.
  * UFS_Update reads the folder again and reports the scanners added or removed.
+ *
+ * The fingerprint extractor and matcher, the quality and liveness measures, the WSQ
+ * container, the UI calls (no window) and the device side are plain stand-ins of its
+ * own for the maker's algorithms. AES is OpenSSL's libcrypto, deflate is zlib, and
+ * drawing goes through libgdiplus.
  */
 #define _GNU_SOURCE
 #include <dirent.h>

@@ -6,15 +6,6 @@ namespace Brirono.Tests
 {
     public class DeviceTests
     {
-        static byte[] HostTemplate(UFScanner scanner)
-        {
-            byte[] template = new byte[1024];
-            int size, quality;
-            Assert.Equal(UFS_STATUS.OK, scanner.CaptureSingleImage());
-            Assert.Equal(UFS_STATUS.OK, scanner.ExtractEx(1024, template, out size, out quality));
-            return template.Take(size).ToArray();
-        }
-
         static byte[] DeviceTemplate(UFScanner scanner)
         {
             byte[] template = new byte[1024];
@@ -42,7 +33,7 @@ namespace Brirono.Tests
                 int size, quality;
                 Assert.Equal(UFS_STATUS.ERR_NOT_GOOD_IMAGE, scanner.ExtractOnDevice(template, out size, out quality));
 
-                byte[] host = HostTemplate(scanner);
+                byte[] host = TemplateTests.Extract(scanner);
                 Assert.Equal(UFS_STATUS.OK, scanner.CaptureSingleImageOnDevice());
                 Assert.Equal(StandIn.Finger(1), DeviceImage(scanner));
                 Assert.Equal(host, DeviceTemplate(scanner));
@@ -50,7 +41,7 @@ namespace Brirono.Tests
                 byte[] second = StandIn.Finger(2);
                 Assert.Equal(UFS_STATUS.OK, scanner.SendImageToDevice(second, StandIn.W, StandIn.H, 0, second.Length));
                 Assert.Equal(UFS_STATUS.OK, scanner.ExtractBySendedDataOnDevice());
-                Assert.Equal(HostTemplate(scanner), DeviceTemplate(scanner));
+                Assert.Equal(TemplateTests.Extract(scanner), DeviceTemplate(scanner));
                 scanner.DeviceTemplateType = 1;
                 Assert.Equal(2002, DeviceTemplate(scanner)[4] | DeviceTemplate(scanner)[5] << 8);
                 Assert.Equal(UFS_STATUS.ERR_NOT_SUPPORTED, scanner.SendImageToDevice(second, StandIn.W, StandIn.H, 1, second.Length));
@@ -66,7 +57,7 @@ namespace Brirono.Tests
                 int succeeded, deviceScore, score;
                 Assert.Equal(UFS_STATUS.ERR_NO_DATA, scanner.VerifyWithCaptureOnDevice(out succeeded));
 
-                byte[] template = HostTemplate(scanner);
+                byte[] template = TemplateTests.Extract(scanner);
                 Assert.Equal(UFS_STATUS.OK, scanner.SendTemplateToDevice(template, template.Length, 0));
                 Assert.Equal(UFS_STATUS.OK, scanner.VerifyWithCaptureOnDevice(out succeeded));
                 Assert.Equal(1, succeeded);

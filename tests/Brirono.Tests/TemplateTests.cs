@@ -6,7 +6,8 @@ namespace Brirono.Tests
 {
     public class TemplateTests
     {
-        static byte[] Extract(UFScanner scanner)
+        // Captures the next image and extracts its template.
+        internal static byte[] Extract(UFScanner scanner)
         {
             byte[] template = new byte[1024];
             int size, quality;
