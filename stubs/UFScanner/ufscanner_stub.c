@@ -1302,7 +1302,7 @@ static void save_ui_image(scanner_t *s, const char *dir, const char *name)
 int UFS_EnrollUI(void *hScanner, int nTimeout, int nOptions, unsigned char *pUF_FIR_Buf, int *pUF_FIR_Buf_Len, unsigned char *pISO_FIR_Buf, int *pISO_FIR_Buf_Len,
     const char *pImages_Path, unsigned char *pImages_buf, int *pImages_Buf_Len)
 {
-    int k = 0, total, uf = 0, iso = 0, images = 0, st = UFS_OK, size = 0;
+    int k = 0, total, uf = 0, iso = 0, images = 0, st = UFS_OK;
     options_t o;
     SCANNER(hScanner);
     if (!pUF_FIR_Buf || !pUF_FIR_Buf_Len || !pISO_FIR_Buf || !pISO_FIR_Buf_Len) RETURN(UFS_ERR_INVALID_PARAMETERS);
@@ -1323,10 +1323,9 @@ int UFS_EnrollUI(void *hScanner, int nTimeout, int nOptions, unsigned char *pUF_
         snprintf(name, sizeof name, "finger%d_%d", k / o.per_finger + 1, k % o.per_finger + 1);
         save_ui_image(s, pImages_Path, name);
         if (pImages_buf && pImages_Buf_Len) {
-            size = s->width * s->height;
-            memcpy(pImages_buf + images, s->buf, size);
-            pImages_Buf_Len[k] = size;
-            images += size;
+            pImages_Buf_Len[k] = s->width * s->height;
+            memcpy(pImages_buf + images, s->buf, pImages_Buf_Len[k]);
+            images += pImages_Buf_Len[k];
         }
         k++;
     }
