@@ -4,7 +4,8 @@
  *
  * UFS_Init reads the folder named by the environment variable UFS_STUB_DIR. Each
  * subfolder is one attached scanner, named by its scanner ID. It holds the images
- * that the scanner captures, as 8-bit binary PGM (P5) files taken in name order, and
+ * that the scanner captures, as 8-bit binary PGM (P5) files taken in name order (the
+ * capture buffer has the largest image's size, a live frame its own image's size), and
  * may hold a text file `device` with the lines type=, serial=, company= and resolution=.
  * UFS_Update reads the folder again and reports the scanners added or removed.
  *
@@ -56,6 +57,7 @@ typedef struct {
     int type, resolution, width, height;
     char serial[64], company[4];
     unsigned char **images;
+    int *image_w, *image_h;             /* each image's own size; width and height above are the largest */
     int nimages, next;
     unsigned char *buf;                 /* the host-side capture buffer */
     int params[INT_PARAMS];
@@ -151,15 +153,19 @@ static void attach(scanner_t *s, const char *id)
     read_device_file(s);
     n = scandir(s->dir, &names, is_pgm, alphasort);
     s->images = calloc(n > 0 ? n : 1, sizeof *s->images);
+    s->image_w = calloc(n > 0 ? n : 1, sizeof *s->image_w);
+    s->image_h = calloc(n > 0 ? n : 1, sizeof *s->image_h);
     for (i = 0; i < n; i++) {
         char path[2 * MAX_PATH_LEN];
         unsigned char *pix;
         snprintf(path, sizeof path, "%s/%s", s->dir, names[i]->d_name);
-        if ((pix = read_pgm(path, &w, &h)) && (s->nimages == 0 || (w == s->width && h == s->height))) {
-            s->width = w;
-            s->height = h;
+        if ((pix = read_pgm(path, &w, &h))) {
+            s->width = s->nimages && s->width > w ? s->width : w;
+            s->height = s->nimages && s->height > h ? s->height : h;
+            s->image_w[s->nimages] = w;
+            s->image_h[s->nimages] = h;
             s->images[s->nimages++] = pix;
-        } else free(pix);
+        }
         free(names[i]);
     }
     if (n >= 0) free(names);
@@ -177,6 +183,8 @@ static void detach(scanner_t *s)
     int i;
     for (i = 0; i < s->nimages; i++) free(s->images[i]);
     free(s->images);
+    free(s->image_w);
+    free(s->image_h);
     free(s->buf);
     free(s->device_buf);
     memset(s, 0, sizeof *s);
@@ -457,12 +465,17 @@ int UFS_GetCaptureImageBufferInfo(void *hScanner, int *nWidth, int *nHeight, int
 
 static int lfd_score(const unsigned char *img, int w, int h);
 
-/* Takes the scanner's next image into a buffer, with its liveness score; none left: no finger on the sensor. */
+/* Takes the scanner's next image into a buffer, with its liveness score; none left: no finger on the sensor.
+   A smaller image fills the buffer's top left corner, on white. */
 static int next_image(scanner_t *s, unsigned char *buf, int *score)
 {
+    int y, w, h;
     if (s->next >= s->nimages) return UFS_ERR_CAPTURE_TIMEOUT;
-    memcpy(buf, s->images[s->next++], (size_t)s->width * s->height);
-    *score = lfd_score(buf, s->width, s->height);
+    w = s->image_w[s->next];
+    h = s->image_h[s->next];
+    memset(buf, 255, (size_t)s->width * s->height);
+    for (y = 0; y < h; y++) memcpy(buf + (size_t)y * s->width, s->images[s->next] + (size_t)y * w, w);
+    *score = lfd_score(s->images[s->next++], w, h);
     return UFS_OK;
 }
 
@@ -501,10 +514,10 @@ static void *capture_loop(void *arg)
         int w, h, more;
         pthread_mutex_lock(&g_lock);
         if (s->abort_capture || take_image(s) != UFS_OK) break;
-        w = s->width;
-        h = s->height;
+        w = s->image_w[s->next - 1];    /* a frame has its image's own size */
+        h = s->image_h[s->next - 1];
         frame = malloc((size_t)w * h);
-        memcpy(frame, s->buf, (size_t)w * h);
+        memcpy(frame, s->images[s->next - 1], (size_t)w * h);
         pthread_mutex_unlock(&g_lock);
         more = s->capture_cb(s, 1, frame, w, h, s->resolution, s->capture_param);
         free(frame);
