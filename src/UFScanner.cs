@@ -889,7 +889,7 @@ namespace Brirono
                 e.ImageFrame.Palette = m_Palette;
 
                 // : 대리자/이벤트를 통해 스캔 이미지를 처리함.
-                BitmapData Imagedata = e.ImageFrame.LockBits(m_ImageFrameRect, ImageLockMode.WriteOnly, PixelFormat.Format8bppIndexed);
+                BitmapData Imagedata = e.ImageFrame.LockBits(new Rectangle(0, 0, stride, nHeight), ImageLockMode.WriteOnly, PixelFormat.Format8bppIndexed);
 
                 byte[] image = new byte[nWidth * nHeight];
                 byte[] imageWithStride = new byte[stride * nHeight];
@@ -1017,11 +1017,12 @@ namespace Brirono
 
                 int stride = (image.Width % 4 == 0) ? image.Width : image.Width + (4 - image.Width % 4);
                 // Lock the entire image
-                Rectangle rect = new Rectangle(0, 0, stride, image.Height);
+                Rectangle rect = new Rectangle(0, 0, image.Width, image.Height);
                 BitmapData bmpData = image.LockBits(rect, ImageLockMode.ReadOnly, PixelFormat.Format8bppIndexed);
 
                 // Marshal the bytes from the image
-                Marshal.Copy(bmpData.Scan0, rawData, 0, (image.Width * image.Height));
+                for (int j = 0; j < image.Height; j++)
+                    Marshal.Copy(bmpData.Scan0 + j * bmpData.Stride, rawData, j * image.Width, image.Width);
 
                 // Don't forget to unlock the image
                 image.UnlockBits(bmpData);
@@ -1572,8 +1573,9 @@ namespace Brirono
         {
             nScore = 0;
             byte[] image = new byte[ImageFrame.Width * ImageFrame.Height];
-            BitmapData bmpData = ImageFrame.LockBits(m_ImageFrameRect, ImageLockMode.ReadOnly, PixelFormat.Format8bppIndexed);
-            Marshal.Copy(bmpData.Scan0, image, 0, ImageFrame.Width * ImageFrame.Height);
+            BitmapData bmpData = ImageFrame.LockBits(new Rectangle(0, 0, ImageFrame.Width, ImageFrame.Height), ImageLockMode.ReadOnly, PixelFormat.Format8bppIndexed);
+            for (int j = 0; j < ImageFrame.Height; j++)
+                Marshal.Copy(bmpData.Scan0 + j * bmpData.Stride, image, j * ImageFrame.Width, ImageFrame.Width);
             ImageFrame.UnlockBits(bmpData);
             return (UFS_STATUS)_UFScanner.UFS_GetLFDScore(m_hScanner, image, ImageFrame.Width, ImageFrame.Height, out nScore);
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Xunit;
 
@@ -58,6 +59,7 @@ namespace Brirono.Tests
                 Assert.Equal(UFS_STATUS.OK, scanner.ClearCaptureImageBuffer());
                 scanner.GetCaptureImageBuffer(out bitmap, out resolution);
                 Assert.All(Raw(scanner, bitmap), b => Assert.Equal(255, b));
+                Assert.Equal(Enumerable.Repeat((byte)200, 66 * 64), Raw(scanner, StandIn.Uniform(66, 64, 200)));
             }
         }
 
@@ -95,7 +97,8 @@ namespace Brirono.Tests
         {
             using (StandIn standIn = new StandIn())
             {
-                standIn.AddScanner("live", 1, 2, 3);
+                byte[] small = Pattern(7, 100, 96);
+                StandIn.WritePgm(Path.Combine(standIn.AddScanner("live", 1, 2, 3), "img03.pgm"), small, 100, 96);
                 standIn.AddScanner("stop", 1, 2);
                 standIn.AddScanner("abort", 1, 2, 3);
                 standIn.AddScanner("auto", 1, 2);
@@ -111,7 +114,7 @@ namespace Brirono.Tests
                 };
                 Assert.Equal(UFS_STATUS.OK, live.StartCapturing());
                 WaitUntilStopped(live);
-                Assert.Equal(new[] { StandIn.Finger(1), StandIn.Finger(2), StandIn.Finger(3) }, frames);
+                Assert.Equal(new[] { StandIn.Finger(1), StandIn.Finger(2), StandIn.Finger(3), small }, frames);
 
                 Assert.Equal(1, CountEvents(standIn.Manager.Scanners["stop"], s => s.StartCapturing(), e => 0));
                 Assert.Equal(1, CountEvents(standIn.Manager.Scanners["auto"], s => s.StartAutoCapture(), e => 1));

@@ -40,6 +40,9 @@ namespace Brirono.Tests
                 scanner.DetectFake = 0;
                 scanner.GetLFDResult(out fake);
                 Assert.Equal(0, fake);
+
+                Assert.Equal(UFS_STATUS.OK, scanner.GetLFDScore(StandIn.Uniform(66, 64, 200), out copy));
+                Assert.Equal(0, copy);
             }
         }
 

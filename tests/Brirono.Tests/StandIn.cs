@@ -1,6 +1,9 @@
 using System;
 using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Text;
 using Xunit;
 
@@ -69,6 +72,18 @@ namespace Brirono.Tests
                     img[y * W + x] = (byte)(128 + contrast * Math.Sin(d * 0.8 + 0.02 * (x * y % 7)));
                 }
             return img;
+        }
+
+        // An 8-bit bitmap of one grey level, of any width: its rows are padded to four bytes.
+        public static Bitmap Uniform(int width, int height, byte value)
+        {
+            Bitmap bitmap = new Bitmap(width, height, PixelFormat.Format8bppIndexed);
+            BitmapData data = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, bitmap.PixelFormat);
+            byte[] row = new byte[width];
+            for (int i = 0; i < width; i++) row[i] = value;
+            for (int y = 0; y < height; y++) Marshal.Copy(row, 0, data.Scan0 + y * data.Stride, width);
+            bitmap.UnlockBits(data);
+            return bitmap;
         }
 
         public void Dispose()
