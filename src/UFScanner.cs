@@ -819,9 +819,9 @@ namespace Brirono
             return UFS_STATUS.OK;
         }
 
-        public UFS_STATUS UnPackOptions(int securityLevel, int quality, int fingersToEnroll, int templatesPerFinger, out int options)
+        public UFS_STATUS UnPackOptions(int options, out int securityLevel, out int quality, out int fingersToEnroll, out int templatesPerFinger)
         {
-            options = ((securityLevel + 1) & 0xf) | ((quality >> 4) & 0xff) | ((fingersToEnroll >> 12) & 0xF) | ((templatesPerFinger >> 16) & 0xF);
+            securityLevel = (options & 0xf) - 1; quality = (options >> 4) & 0xff; fingersToEnroll = (options >> 12) & 0xF; templatesPerFinger = (options >> 16) & 0xF;
             return UFS_STATUS.OK;
         }
 

@@ -22,6 +22,9 @@ namespace Brirono.Tests
                 UFScanner a = standIn.Manager.Scanners["a"];
                 int options;
                 a.PackOptions(4, 10, 2, 2, out options);
+                int level, quality, fingers, perFinger;
+                Assert.Equal(UFS_STATUS.OK, a.UnPackOptions(options, out level, out quality, out fingers, out perFinger));
+                Assert.Equal(new[] { 4, 10, 2, 2 }, new[] { level, quality, fingers, perFinger });
                 string dir = Path.Combine(standIn.Root, "enrolled");
                 Directory.CreateDirectory(dir);
                 List<byte[]> templates, isoTemplates, images, otherTemplates, otherIsoTemplates;
