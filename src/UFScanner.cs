@@ -147,8 +147,8 @@ namespace Brirono
                 if (_UFScanner.UFS_GetParameter(m_hScanner, 408, ptr) == 0)
                 {
                     ___DirtyCheckLevelDev = Marshal.ReadInt32(ptr);
-                    Marshal.FreeHGlobal(ptr);
                 }
+                Marshal.FreeHGlobal(ptr);
                 return ___DirtyCheckLevelDev;
             }
             set
@@ -170,8 +170,8 @@ namespace Brirono
                 if (_UFScanner.UFS_GetParameter(m_hScanner, 316, ___lfdLevelDev) == 0)
                 {
                     ___LFDLevelDev = Marshal.ReadInt32(___lfdLevelDev);
-                    Marshal.FreeHGlobal(___lfdLevelDev);
                 }
+                Marshal.FreeHGlobal(___lfdLevelDev);
                 return ___LFDLevelDev;
             }
             set
@@ -193,8 +193,8 @@ namespace Brirono
                 if (_UFScanner.UFS_GetParameter(m_hScanner, 318, ___lfdScoreDev) == 0)
                 {
                     ___LFDScoreDev = Marshal.ReadInt32(___lfdScoreDev);
-                    Marshal.FreeHGlobal(___lfdScoreDev);
                 }
+                Marshal.FreeHGlobal(___lfdScoreDev);
                 return ___LFDScoreDev;
             }
             set
@@ -216,8 +216,8 @@ namespace Brirono
                 if (_UFScanner.UFS_GetParameter(m_hScanner, 409, ptr) == 0)
                 {
                     ___ExternalTrigger = Marshal.ReadInt32(ptr);
-                    Marshal.FreeHGlobal(ptr);
                 }
+                Marshal.FreeHGlobal(ptr);
                 if (___ExternalTrigger != 1)
                     return false;
                 return true;
@@ -241,8 +241,8 @@ namespace Brirono
                 if (_UFScanner.UFS_GetParameter(m_hScanner, 242, ptr) == 0)
                 {
                     ___ImageRotation180Dev = Marshal.ReadInt32(ptr);
-                    Marshal.FreeHGlobal(ptr);
                 }
+                Marshal.FreeHGlobal(ptr);
                 if (___ImageRotation180Dev != 1)
                     return false;
                 return true;
@@ -266,8 +266,8 @@ namespace Brirono
                 if (_UFScanner.UFS_GetParameter(m_hScanner, 319, ptr) == 0)
                 {
                     ___TemplateSizeDev = Marshal.ReadInt32(ptr);
-                    Marshal.FreeHGlobal(ptr);
                 }
+                Marshal.FreeHGlobal(ptr);
                 return ___TemplateSizeDev;
             }
             set
@@ -289,8 +289,8 @@ namespace Brirono
                 if (_UFScanner.UFS_GetParameter(m_hScanner, 410, ptr) == 0)
                 {
                     ___SecurityLevelDev = Marshal.ReadInt32(ptr);
-                    Marshal.FreeHGlobal(ptr);
                 }
+                Marshal.FreeHGlobal(ptr);
                 return ___SecurityLevelDev;
             }
             set
@@ -860,7 +860,7 @@ namespace Brirono
                 imageBytes = new byte[width * height];
 
                 byte[] imgDataToUse = null;
-                if (imagePath != "")
+                if (!string.IsNullOrEmpty(imagePath))
                 {
                     imgDataToUse = System.Text.Encoding.ASCII.GetBytes(imagePath);
                 }
@@ -1146,6 +1146,7 @@ namespace Brirono
             if (Status == UFS_STATUS.OK)
             {
                 bmp.Save(FileName, ImageFormat.Tiff);
+                bmp.Dispose();
                 return UFS_STATUS.OK;
             }
             return Status;
@@ -1162,6 +1163,7 @@ namespace Brirono
             if (Status == UFS_STATUS.OK)
             {
                 bmp.Save(FileName, ImageFormat.Jpeg);
+                bmp.Dispose();
                 return UFS_STATUS.OK;
             }
             return Status;
