@@ -25,7 +25,7 @@ namespace Brirono.Tests
             {
                 UFScanner scanner = standIn.Scanner(1, -1);
                 scanner.DetectFake = 1;
-                int live, copy, fake;
+                int live, copy, fake, blank;
 
                 scanner.CaptureSingleImage();
                 Assert.Equal(UFS_STATUS.OK, scanner.GetLFDScore(Frame(scanner), out live));
@@ -41,8 +41,8 @@ namespace Brirono.Tests
                 scanner.GetLFDResult(out fake);
                 Assert.Equal(0, fake);
 
-                Assert.Equal(UFS_STATUS.OK, scanner.GetLFDScore(StandIn.Uniform(66, 64, 200), out copy));
-                Assert.Equal(0, copy);
+                Assert.Equal(UFS_STATUS.OK, scanner.GetLFDScore(StandIn.Uniform(66, 64, 200), out blank));
+                Assert.Equal(0, blank);
             }
         }
 
