@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using System.Runtime.InteropServices;
 
 namespace Brirono {
 	class _UFScanner_ {
