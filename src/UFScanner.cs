@@ -75,10 +75,10 @@ namespace Brirono
             get
             {
                 string companyID = "";
-                byte[] ___companyID = new byte[3];
+                byte[] companyIDBytes = new byte[3];
                 
-                if (_UFScanner.UFS_GetCompanyID(m_hScanner, ___companyID) == 0)
-                    companyID = System.Text.Encoding.UTF8.GetString(___companyID);
+                if (_UFScanner.UFS_GetCompanyID(m_hScanner, companyIDBytes) == 0)
+                    companyID = System.Text.Encoding.UTF8.GetString(companyIDBytes);
                 Regex rgx = new Regex("[^a-zA-Z0-9 -]");
 
                 return rgx.Replace(companyID, "");
@@ -104,9 +104,9 @@ namespace Brirono
             {
                 IntPtr timeout = Marshal.AllocHGlobal(sizeof(int));
                 _UFScanner.UFS_GetParameter(m_hScanner, 201, timeout);
-                int ___timeout = Marshal.ReadInt32(timeout);
+                int result = Marshal.ReadInt32(timeout);
                 Marshal.FreeHGlobal(timeout);
-                return ___timeout;
+                return result;
             }
             set
             {
@@ -124,9 +124,9 @@ namespace Brirono
             {
                 IntPtr brightness = Marshal.AllocHGlobal(sizeof(int));
                 _UFScanner.UFS_GetParameter(m_hScanner, 202, brightness);
-                int ___brightness = Marshal.ReadInt32(brightness);
+                int result = Marshal.ReadInt32(brightness);
                 Marshal.FreeHGlobal(brightness);
-                return ___brightness;
+                return result;
             }
             set
             {
@@ -142,14 +142,14 @@ namespace Brirono
         {
             get
             {
-                int ___DirtyCheckLevelDev = 0;
+                int result = 0;
                 IntPtr ptr = Marshal.AllocHGlobal(sizeof(int));
                 if (_UFScanner.UFS_GetParameter(m_hScanner, 408, ptr) == 0)
                 {
-                    ___DirtyCheckLevelDev = Marshal.ReadInt32(ptr);
+                    result = Marshal.ReadInt32(ptr);
                 }
                 Marshal.FreeHGlobal(ptr);
-                return ___DirtyCheckLevelDev;
+                return result;
             }
             set
             {
@@ -165,14 +165,14 @@ namespace Brirono
         {
             get
             {
-                int ___LFDLevelDev = 0;
-                IntPtr ___lfdLevelDev = Marshal.AllocHGlobal(sizeof(int));
-                if (_UFScanner.UFS_GetParameter(m_hScanner, 316, ___lfdLevelDev) == 0)
+                int result = 0;
+                IntPtr lfdLevelDev = Marshal.AllocHGlobal(sizeof(int));
+                if (_UFScanner.UFS_GetParameter(m_hScanner, 316, lfdLevelDev) == 0)
                 {
-                    ___LFDLevelDev = Marshal.ReadInt32(___lfdLevelDev);
+                    result = Marshal.ReadInt32(lfdLevelDev);
                 }
-                Marshal.FreeHGlobal(___lfdLevelDev);
-                return ___LFDLevelDev;
+                Marshal.FreeHGlobal(lfdLevelDev);
+                return result;
             }
             set
             {
@@ -188,14 +188,14 @@ namespace Brirono
         {
             get
             {
-                int ___LFDScoreDev = 0;
-                IntPtr ___lfdScoreDev = Marshal.AllocHGlobal(sizeof(int));
-                if (_UFScanner.UFS_GetParameter(m_hScanner, 318, ___lfdScoreDev) == 0)
+                int result = 0;
+                IntPtr lfdScoreDev = Marshal.AllocHGlobal(sizeof(int));
+                if (_UFScanner.UFS_GetParameter(m_hScanner, 318, lfdScoreDev) == 0)
                 {
-                    ___LFDScoreDev = Marshal.ReadInt32(___lfdScoreDev);
+                    result = Marshal.ReadInt32(lfdScoreDev);
                 }
-                Marshal.FreeHGlobal(___lfdScoreDev);
-                return ___LFDScoreDev;
+                Marshal.FreeHGlobal(lfdScoreDev);
+                return result;
             }
             set
             {
@@ -211,14 +211,14 @@ namespace Brirono
         {
             get
             {
-                int ___ExternalTrigger = 0;
+                int result = 0;
                 IntPtr ptr = Marshal.AllocHGlobal(sizeof(int));
                 if (_UFScanner.UFS_GetParameter(m_hScanner, 409, ptr) == 0)
                 {
-                    ___ExternalTrigger = Marshal.ReadInt32(ptr);
+                    result = Marshal.ReadInt32(ptr);
                 }
                 Marshal.FreeHGlobal(ptr);
-                if (___ExternalTrigger != 1)
+                if (result != 1)
                     return false;
                 return true;
             }
@@ -236,14 +236,14 @@ namespace Brirono
         {
             get
             {
-                int ___ImageRotation180Dev = 0;
+                int result = 0;
                 IntPtr ptr = Marshal.AllocHGlobal(sizeof(int));
                 if (_UFScanner.UFS_GetParameter(m_hScanner, 242, ptr) == 0)
                 {
-                    ___ImageRotation180Dev = Marshal.ReadInt32(ptr);
+                    result = Marshal.ReadInt32(ptr);
                 }
                 Marshal.FreeHGlobal(ptr);
-                if (___ImageRotation180Dev != 1)
+                if (result != 1)
                     return false;
                 return true;
             }
@@ -261,14 +261,14 @@ namespace Brirono
         {
             get
             {
-                int ___TemplateSizeDev = 0;
+                int result = 0;
                 IntPtr ptr = Marshal.AllocHGlobal(sizeof(int));
                 if (_UFScanner.UFS_GetParameter(m_hScanner, 319, ptr) == 0)
                 {
-                    ___TemplateSizeDev = Marshal.ReadInt32(ptr);
+                    result = Marshal.ReadInt32(ptr);
                 }
                 Marshal.FreeHGlobal(ptr);
-                return ___TemplateSizeDev;
+                return result;
             }
             set
             {
@@ -284,14 +284,14 @@ namespace Brirono
         {
             get
             {
-                int ___SecurityLevelDev = 0;
+                int result = 0;
                 IntPtr ptr = Marshal.AllocHGlobal(sizeof(int));
                 if (_UFScanner.UFS_GetParameter(m_hScanner, 410, ptr) == 0)
                 {
-                    ___SecurityLevelDev = Marshal.ReadInt32(ptr);
+                    result = Marshal.ReadInt32(ptr);
                 }
                 Marshal.FreeHGlobal(ptr);
-                return ___SecurityLevelDev;
+                return result;
             }
             set
             {
@@ -307,9 +307,9 @@ namespace Brirono
         {
             get
             {
-                int ___templateType;
-                _UFScanner.UFS_GetDeviceTemplateType(m_hScanner, out ___templateType);
-                return ___templateType;
+                int templateType;
+                _UFScanner.UFS_GetDeviceTemplateType(m_hScanner, out templateType);
+                return templateType;
             }
             set
             {
@@ -324,9 +324,9 @@ namespace Brirono
             {
                 IntPtr detectFake = Marshal.AllocHGlobal(sizeof(int));
                 _UFScanner.UFS_GetParameter(m_hScanner, 312, detectFake);
-                int ___detectFake = Marshal.ReadInt32(detectFake);
+                int result = Marshal.ReadInt32(detectFake);
                 Marshal.FreeHGlobal(detectFake);
-                return ___detectFake;
+                return result;
             }
             set
             {
@@ -344,9 +344,9 @@ namespace Brirono
             {
                 IntPtr lfdScore = Marshal.AllocHGlobal(sizeof(int));
                 _UFScanner.UFS_GetParameter(m_hScanner, 317, lfdScore);
-                int ___lfdScore = Marshal.ReadInt32(lfdScore);
+                int result = Marshal.ReadInt32(lfdScore);
                 Marshal.FreeHGlobal(lfdScore);
-                return ___lfdScore;
+                return result;
             }
             set
             {
@@ -364,9 +364,9 @@ namespace Brirono
             {
                 IntPtr lfdType = Marshal.AllocHGlobal(sizeof(int));
                 _UFScanner.UFS_GetParameter(m_hScanner, 313, lfdType);
-                int ___lfdType = Marshal.ReadInt32(lfdType);
+                int result = Marshal.ReadInt32(lfdType);
                 Marshal.FreeHGlobal(lfdType);
-                return ___lfdType;
+                return result;
             }
             set
             {
@@ -384,9 +384,9 @@ namespace Brirono
             {
                 IntPtr lfdFile = Marshal.AllocHGlobal(1024);
                 _UFScanner.UFS_GetParameter(m_hScanner, 314, lfdFile);
-                string ___lfdFile = Marshal.PtrToStringAnsi(lfdFile);
+                string result = Marshal.PtrToStringAnsi(lfdFile);
                 Marshal.FreeHGlobal(lfdFile);
-                return ___lfdFile;
+                return result;
             }
             set
             {
@@ -403,9 +403,9 @@ namespace Brirono
             {
                 IntPtr sensitivity = Marshal.AllocHGlobal(sizeof(int));
                 _UFScanner.UFS_GetParameter(m_hScanner, 203, sensitivity);
-                int ___sensitivity = Marshal.ReadInt32(sensitivity);
+                int result = Marshal.ReadInt32(sensitivity);
                 Marshal.FreeHGlobal(sensitivity);
-                return ___sensitivity;
+                return result;
             }
             set
             {
@@ -423,9 +423,9 @@ namespace Brirono
             {
                 IntPtr serial = Marshal.AllocHGlobal(64);
                 _UFScanner.UFS_GetParameter(m_hScanner, 204, serial);
-                string ___serial = Marshal.PtrToStringAnsi(serial);
+                string result = Marshal.PtrToStringAnsi(serial);
                 Marshal.FreeHGlobal(serial);
-                return ___serial;
+                return result;
             }
         }
 
@@ -462,9 +462,9 @@ namespace Brirono
 			{
 				IntPtr fingerCheck = Marshal.AllocHGlobal(sizeof(int));
 				_UFScanner.UFS_GetParameter(m_hScanner, 240, fingerCheck);
-				int ___fingerCheck = Marshal.ReadInt32(fingerCheck);
+				int result = Marshal.ReadInt32(fingerCheck);
 				Marshal.FreeHGlobal(fingerCheck);
-				if (___fingerCheck != 1)
+				if (result != 1)
 					return false;
 				return true;
 			}
@@ -484,9 +484,9 @@ namespace Brirono
 			{
 				IntPtr detectCore = Marshal.AllocHGlobal(sizeof(int));
 				_UFScanner.UFS_GetParameter(m_hScanner, 301, detectCore);
-				int ___detectCore = Marshal.ReadInt32(detectCore);
+				int result = Marshal.ReadInt32(detectCore);
 				Marshal.FreeHGlobal(detectCore);
-				if (___detectCore != 1)
+				if (result != 1)
 					return false;
 				return true;
 			}
@@ -506,9 +506,9 @@ namespace Brirono
 			{
 				IntPtr lfdFake = Marshal.AllocHGlobal(sizeof(int));
 				_UFScanner.UFS_GetParameter(m_hScanner, 312, lfdFake);
-				int ___lfdFake = Marshal.ReadInt32(lfdFake);
+				int result = Marshal.ReadInt32(lfdFake);
 				Marshal.FreeHGlobal(lfdFake);
-				return ___lfdFake;
+				return result;
 			}
 			set
 			{
@@ -526,9 +526,9 @@ namespace Brirono
 			{
 				IntPtr lfdLevel = Marshal.AllocHGlobal(sizeof(int));
 				_UFScanner.UFS_GetParameter(m_hScanner, 312, lfdLevel);
-				int ___lfdLevel = Marshal.ReadInt32(lfdLevel);
+				int result = Marshal.ReadInt32(lfdLevel);
 				Marshal.FreeHGlobal(lfdLevel);
-				return ___lfdLevel;
+				return result;
 			}
 			set
 			{
@@ -546,9 +546,9 @@ namespace Brirono
 			{
 				IntPtr templateSize = Marshal.AllocHGlobal(sizeof(int));
 				_UFScanner.UFS_GetParameter(m_hScanner, 302, templateSize);
-				int ___templateSize = Marshal.ReadInt32(templateSize);
+				int result = Marshal.ReadInt32(templateSize);
 				Marshal.FreeHGlobal(templateSize);
-				return ___templateSize;
+				return result;
 			}
 			set
 			{
@@ -566,9 +566,9 @@ namespace Brirono
 			{
 				IntPtr useSif = Marshal.AllocHGlobal(sizeof(int));
 				_UFScanner.UFS_GetParameter(m_hScanner, 311, useSif);
-				int ___useSif = Marshal.ReadInt32(useSif);
+				int result = Marshal.ReadInt32(useSif);
 				Marshal.FreeHGlobal(useSif);
-				if (___useSif != 1)
+				if (result != 1)
 					return false;
 				return true;
 			}
@@ -588,9 +588,9 @@ namespace Brirono
 			{
 				IntPtr language = Marshal.AllocHGlobal(sizeof(char) * 6);
 				_UFScanner.UFS_GetParameter(m_hScanner, 401, language);
-				string ___language = Marshal.PtrToStringAnsi(language);
+				string result = Marshal.PtrToStringAnsi(language);
 				Marshal.FreeHGlobal(language);
-				return ___language;
+				return result;
 			}
 			set
 			{
@@ -607,9 +607,9 @@ namespace Brirono
 			{
 				IntPtr fpQualityMode = Marshal.AllocHGlobal(sizeof(int));
 				_UFScanner.UFS_GetParameter(m_hScanner, 402, fpQualityMode);
-				int ___fpQualityMode = Marshal.ReadInt32(fpQualityMode);
+				int result = Marshal.ReadInt32(fpQualityMode);
 				Marshal.FreeHGlobal(fpQualityMode);
-				return ___fpQualityMode;
+				return result;
 			}
 			set
 			{
@@ -627,9 +627,9 @@ namespace Brirono
 			{
 				IntPtr nfiq2File = Marshal.AllocHGlobal(1024);
 				_UFScanner.UFS_GetParameter(m_hScanner, 406, nfiq2File);
-				string ___nfiq2File = Marshal.PtrToStringAnsi(nfiq2File);
+				string result = Marshal.PtrToStringAnsi(nfiq2File);
 				Marshal.FreeHGlobal(nfiq2File);
-				return ___nfiq2File;
+				return result;
 			}
 			set
 			{
@@ -646,9 +646,9 @@ namespace Brirono
 			{
 				IntPtr encryption = Marshal.AllocHGlobal(sizeof(int));
 				_UFScanner.UFS_GetParameter(m_hScanner, 405, encryption);
-				int ___encryption = Marshal.ReadInt32(encryption);
+				int result = Marshal.ReadInt32(encryption);
 				Marshal.FreeHGlobal(encryption);
-				return ___encryption;
+				return result;
 			}
 			set
 			{
@@ -666,9 +666,9 @@ namespace Brirono
             {
                 IntPtr templateType = Marshal.AllocHGlobal(sizeof(int));
                 _UFScanner.UFS_GetTemplateType(m_hScanner, templateType);
-                int __templateType = Marshal.ReadInt32(templateType);
+                int result = Marshal.ReadInt32(templateType);
                 Marshal.FreeHGlobal(templateType);
-                return __templateType;
+                return result;
             }
             set
             {
