@@ -1015,7 +1015,6 @@ namespace Brirono
             {
                 rawData = new byte[image.Width * image.Height];
 
-                int stride = (image.Width % 4 == 0) ? image.Width : image.Width + (4 - image.Width % 4);
                 // Lock the entire image
                 Rectangle rect = new Rectangle(0, 0, image.Width, image.Height);
                 BitmapData bmpData = image.LockBits(rect, ImageLockMode.ReadOnly, PixelFormat.Format8bppIndexed);
@@ -1038,16 +1037,16 @@ namespace Brirono
         private Bitmap GetBitmap(byte[] imageBytes, int width, int height)
         {
             int stride = (width % 4 == 0) ? width : width + (4 - width % 4);
-            byte[] data_t = new byte[stride * height];
+            byte[] imageWithStride = new byte[stride * height];
             for (int j = 0; j < height; j++)
             {
                 for (int i = 0; i < width; ++i)
                 {
-                    data_t[i + j * stride] = imageBytes[i + j * width];
+                    imageWithStride[i + j * stride] = imageBytes[i + j * width];
                 }
                 for (int i = width; i < stride; ++i)
                 {
-                    data_t[i + j * stride] = (byte)255;
+                    imageWithStride[i + j * stride] = (byte)255;
                 }
             }
 
@@ -1056,7 +1055,7 @@ namespace Brirono
             BitmapData bmpData = BitmapImage.LockBits(new Rectangle(0, 0, BitmapImage.Width, BitmapImage.Height),
                                      ImageLockMode.WriteOnly, PixelFormat.Format8bppIndexed);
 
-            Marshal.Copy(data_t, 0, bmpData.Scan0, stride * height);
+            Marshal.Copy(imageWithStride, 0, bmpData.Scan0, stride * height);
             BitmapImage.UnlockBits(bmpData);
             return BitmapImage;
 		}
@@ -1070,32 +1069,27 @@ namespace Brirono
 
 		public UFS_STATUS SaveCaptureImageBufferTo38104(string FileName)
 		{
-            byte[] ___FileName = System.Text.Encoding.ASCII.GetBytes(FileName);
-			return (UFS_STATUS)_UFScanner.UFS_SaveCaptureImageBufferTo38104(m_hScanner, ___FileName);
+			return (UFS_STATUS)_UFScanner.UFS_SaveCaptureImageBufferTo38104(m_hScanner, Encoding.ASCII.GetBytes(FileName));
 		}
 
 		public UFS_STATUS SaveCaptureImageBufferToBMP(string FileName)
 		{
-            byte[] ___FileName = System.Text.Encoding.ASCII.GetBytes(FileName);
-			return (UFS_STATUS)_UFScanner.UFS_SaveCaptureImageBufferToBMP(m_hScanner, ___FileName);
+			return (UFS_STATUS)_UFScanner.UFS_SaveCaptureImageBufferToBMP(m_hScanner, Encoding.ASCII.GetBytes(FileName));
 		}
 
 		public UFS_STATUS SaveCaptureImageBufferTo19794_4(string FileName)
 		{
-            byte[] ___FileName = System.Text.Encoding.ASCII.GetBytes(FileName);
-			return (UFS_STATUS)_UFScanner.UFS_SaveCaptureImageBufferTo19794_4(m_hScanner, ___FileName);
+			return (UFS_STATUS)_UFScanner.UFS_SaveCaptureImageBufferTo19794_4(m_hScanner, Encoding.ASCII.GetBytes(FileName));
 		}
 
 		public UFS_STATUS SaveCaptureImageBufferToWSQ(string FileName, float ratio)
 		{
-            byte[] ___FileName = System.Text.Encoding.ASCII.GetBytes(FileName);
-			return (UFS_STATUS)_UFScanner.UFS_SaveCaptureImageBufferToWSQ(m_hScanner, ratio, ___FileName);
+			return (UFS_STATUS)_UFScanner.UFS_SaveCaptureImageBufferToWSQ(m_hScanner, ratio, Encoding.ASCII.GetBytes(FileName));
 		}
 
 		public UFS_STATUS SaveCaptureImageBufferToWSQVar(string FileName, float ratio, int nWidth, int nHeight)
 		{
-            byte[] ___FileName = System.Text.Encoding.ASCII.GetBytes(FileName);
-			return (UFS_STATUS)_UFScanner.UFS_SaveCaptureImageBufferToWSQVar(m_hScanner, ratio, ___FileName, nWidth, nHeight);
+			return (UFS_STATUS)_UFScanner.UFS_SaveCaptureImageBufferToWSQVar(m_hScanner, ratio, Encoding.ASCII.GetBytes(FileName), nWidth, nHeight);
 		}
 
 		public UFS_STATUS GetCaptureImageBufferToBMPImageBuffer(byte[] imageData, out int nImageDataLength)
@@ -1125,9 +1119,7 @@ namespace Brirono
 
 		public UFS_STATUS DecompressWSQBMP(string wsqFileName, string bmpFileName)
 		{
-            byte[] ___wsqFileName = System.Text.Encoding.ASCII.GetBytes(wsqFileName);
-            byte[] ___bmpFileName = System.Text.Encoding.ASCII.GetBytes(bmpFileName);
-			return (UFS_STATUS)_UFScanner.UFS_DecompressWSQBMP(m_hScanner, ___wsqFileName, ___bmpFileName);
+			return (UFS_STATUS)_UFScanner.UFS_DecompressWSQBMP(m_hScanner, Encoding.ASCII.GetBytes(wsqFileName), Encoding.ASCII.GetBytes(bmpFileName));
 		}
 
 		public UFS_STATUS DecompressWSQBMPMem(byte[] wsqBuffer, int wsqBufferLen, byte[] bmpBuffer, out int bmpBufferLen)
