@@ -103,7 +103,7 @@ namespace Brirono
             get
             {
                 IntPtr timeout = Marshal.AllocHGlobal(sizeof(int));
-                _UFScanner.UFS_GetParameter(m_hScanner, 201, timeout);
+                _UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.TIMEOUT, timeout);
                 int result = Marshal.ReadInt32(timeout);
                 Marshal.FreeHGlobal(timeout);
                 return result;
@@ -112,7 +112,7 @@ namespace Brirono
             {
                 IntPtr timeout = Marshal.AllocHGlobal(sizeof(int));
                 Marshal.WriteInt32(timeout, value);
-                _UFScanner.UFS_SetParameter(m_hScanner, 201, timeout);
+                _UFScanner.UFS_SetParameter(m_hScanner, (int)UFS_PARAM.TIMEOUT, timeout);
                 Marshal.FreeHGlobal(timeout);
             }
         }
@@ -123,7 +123,7 @@ namespace Brirono
             get
             {
                 IntPtr brightness = Marshal.AllocHGlobal(sizeof(int));
-                _UFScanner.UFS_GetParameter(m_hScanner, 202, brightness);
+                _UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.BRIGHTNESS, brightness);
                 int result = Marshal.ReadInt32(brightness);
                 Marshal.FreeHGlobal(brightness);
                 return result;
@@ -132,7 +132,7 @@ namespace Brirono
             {
                 IntPtr brightness = Marshal.AllocHGlobal(sizeof(int));
                 Marshal.WriteInt32(brightness, value);
-                _UFScanner.UFS_SetParameter(m_hScanner, 202, brightness);
+                _UFScanner.UFS_SetParameter(m_hScanner, (int)UFS_PARAM.BRIGHTNESS, brightness);
                 Marshal.FreeHGlobal(brightness);
             }
         }
@@ -144,7 +144,7 @@ namespace Brirono
             {
                 int result = 0;
                 IntPtr ptr = Marshal.AllocHGlobal(sizeof(int));
-                if (_UFScanner.UFS_GetParameter(m_hScanner, 408, ptr) == 0)
+                if (_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.DIRTY_CHECK_LEVEL, ptr) == 0)
                 {
                     result = Marshal.ReadInt32(ptr);
                 }
@@ -155,7 +155,7 @@ namespace Brirono
             {
                 IntPtr dirtyCheckLevelDev = Marshal.AllocHGlobal(sizeof(int));
                 Marshal.WriteInt32(dirtyCheckLevelDev, value);
-                _UFScanner.UFS_SetParameter(m_hScanner, 408, dirtyCheckLevelDev);
+                _UFScanner.UFS_SetParameter(m_hScanner, (int)UFS_PARAM.DIRTY_CHECK_LEVEL, dirtyCheckLevelDev);
                 Marshal.FreeHGlobal(dirtyCheckLevelDev);
             }
         }
@@ -167,7 +167,7 @@ namespace Brirono
             {
                 int result = 0;
                 IntPtr lfdLevelDev = Marshal.AllocHGlobal(sizeof(int));
-                if (_UFScanner.UFS_GetParameter(m_hScanner, 316, lfdLevelDev) == 0)
+                if (_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.LFD_LEVEL_DEV, lfdLevelDev) == 0)
                 {
                     result = Marshal.ReadInt32(lfdLevelDev);
                 }
@@ -178,7 +178,7 @@ namespace Brirono
             {
                 IntPtr lfdLevelDev = Marshal.AllocHGlobal(sizeof(int));
                 Marshal.WriteInt32(lfdLevelDev, value);
-                _UFScanner.UFS_SetParameter(m_hScanner, 316, lfdLevelDev);
+                _UFScanner.UFS_SetParameter(m_hScanner, (int)UFS_PARAM.LFD_LEVEL_DEV, lfdLevelDev);
                 Marshal.FreeHGlobal(lfdLevelDev);
             }
         }
@@ -190,7 +190,7 @@ namespace Brirono
             {
                 int result = 0;
                 IntPtr lfdScoreDev = Marshal.AllocHGlobal(sizeof(int));
-                if (_UFScanner.UFS_GetParameter(m_hScanner, 318, lfdScoreDev) == 0)
+                if (_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.LFD_SCORE_DEV, lfdScoreDev) == 0)
                 {
                     result = Marshal.ReadInt32(lfdScoreDev);
                 }
@@ -201,7 +201,7 @@ namespace Brirono
             {
                 IntPtr lfdScoreDev = Marshal.AllocHGlobal(sizeof(int));
                 Marshal.WriteInt32(lfdScoreDev, value);
-                _UFScanner.UFS_SetParameter(m_hScanner, 318, lfdScoreDev);
+                _UFScanner.UFS_SetParameter(m_hScanner, (int)UFS_PARAM.LFD_SCORE_DEV, lfdScoreDev);
                 Marshal.FreeHGlobal(lfdScoreDev);
             }
         }
@@ -213,7 +213,7 @@ namespace Brirono
             {
                 int result = 0;
                 IntPtr ptr = Marshal.AllocHGlobal(sizeof(int));
-                if (_UFScanner.UFS_GetParameter(m_hScanner, 409, ptr) == 0)
+                if (_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.EXTERNAL_TRIGGER, ptr) == 0)
                 {
                     result = Marshal.ReadInt32(ptr);
                 }
@@ -226,7 +226,7 @@ namespace Brirono
             {
                 IntPtr externalTrigger = Marshal.AllocHGlobal(sizeof(int));
                 Marshal.WriteInt32(externalTrigger, value ? 1 : 0);
-                _UFScanner.UFS_SetParameter(m_hScanner, 409, externalTrigger);
+                _UFScanner.UFS_SetParameter(m_hScanner, (int)UFS_PARAM.EXTERNAL_TRIGGER, externalTrigger);
                 Marshal.FreeHGlobal(externalTrigger);
             }
         }
@@ -238,7 +238,7 @@ namespace Brirono
             {
                 int result = 0;
                 IntPtr ptr = Marshal.AllocHGlobal(sizeof(int));
-                if (_UFScanner.UFS_GetParameter(m_hScanner, 242, ptr) == 0)
+                if (_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.IMAGE_ROTATION_180_DEV, ptr) == 0)
                 {
                     result = Marshal.ReadInt32(ptr);
                 }
@@ -251,7 +251,7 @@ namespace Brirono
             {
                 IntPtr imageRotation180Dev = Marshal.AllocHGlobal(sizeof(int));
                 Marshal.WriteInt32(imageRotation180Dev, value ? 1 : 0);
-                _UFScanner.UFS_SetParameter(m_hScanner, 242, imageRotation180Dev);
+                _UFScanner.UFS_SetParameter(m_hScanner, (int)UFS_PARAM.IMAGE_ROTATION_180_DEV, imageRotation180Dev);
                 Marshal.FreeHGlobal(imageRotation180Dev);
             }
         }
@@ -263,7 +263,7 @@ namespace Brirono
             {
                 int result = 0;
                 IntPtr ptr = Marshal.AllocHGlobal(sizeof(int));
-                if (_UFScanner.UFS_GetParameter(m_hScanner, 319, ptr) == 0)
+                if (_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.TEMPLATE_SIZE_DEV, ptr) == 0)
                 {
                     result = Marshal.ReadInt32(ptr);
                 }
@@ -274,7 +274,7 @@ namespace Brirono
             {
                 IntPtr templateSizeDev = Marshal.AllocHGlobal(sizeof(int));
                 Marshal.WriteInt32(templateSizeDev, value);
-                _UFScanner.UFS_SetParameter(m_hScanner, 319, templateSizeDev);
+                _UFScanner.UFS_SetParameter(m_hScanner, (int)UFS_PARAM.TEMPLATE_SIZE_DEV, templateSizeDev);
                 Marshal.FreeHGlobal(templateSizeDev);
             }
         }
@@ -286,7 +286,7 @@ namespace Brirono
             {
                 int result = 0;
                 IntPtr ptr = Marshal.AllocHGlobal(sizeof(int));
-                if (_UFScanner.UFS_GetParameter(m_hScanner, 410, ptr) == 0)
+                if (_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.SECURITY_LEVEL_DEV, ptr) == 0)
                 {
                     result = Marshal.ReadInt32(ptr);
                 }
@@ -297,7 +297,7 @@ namespace Brirono
             {
                 IntPtr securityLevelDev = Marshal.AllocHGlobal(sizeof(int));
                 Marshal.WriteInt32(securityLevelDev, value);
-                _UFScanner.UFS_SetParameter(m_hScanner, 410, securityLevelDev);
+                _UFScanner.UFS_SetParameter(m_hScanner, (int)UFS_PARAM.SECURITY_LEVEL_DEV, securityLevelDev);
                 Marshal.FreeHGlobal(securityLevelDev);
             }
         }
@@ -323,7 +323,7 @@ namespace Brirono
             get
             {
                 IntPtr detectFake = Marshal.AllocHGlobal(sizeof(int));
-                _UFScanner.UFS_GetParameter(m_hScanner, 312, detectFake);
+                _UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.DETECT_FAKE, detectFake);
                 int result = Marshal.ReadInt32(detectFake);
                 Marshal.FreeHGlobal(detectFake);
                 return result;
@@ -332,7 +332,7 @@ namespace Brirono
             {
                 IntPtr detectFake = Marshal.AllocHGlobal(sizeof(int));
                 Marshal.WriteInt32(detectFake, value);
-                _UFScanner.UFS_SetParameter(m_hScanner, 312, detectFake);
+                _UFScanner.UFS_SetParameter(m_hScanner, (int)UFS_PARAM.DETECT_FAKE, detectFake);
                 Marshal.FreeHGlobal(detectFake);
             }
         }
@@ -343,7 +343,7 @@ namespace Brirono
             get
             {
                 IntPtr lfdScore = Marshal.AllocHGlobal(sizeof(int));
-                _UFScanner.UFS_GetParameter(m_hScanner, 317, lfdScore);
+                _UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.LFD_SCORE, lfdScore);
                 int result = Marshal.ReadInt32(lfdScore);
                 Marshal.FreeHGlobal(lfdScore);
                 return result;
@@ -352,7 +352,7 @@ namespace Brirono
             {
                 IntPtr lfdScore = Marshal.AllocHGlobal(sizeof(int));
                 Marshal.WriteInt32(lfdScore, value);
-                _UFScanner.UFS_SetParameter(m_hScanner, 317, lfdScore);
+                _UFScanner.UFS_SetParameter(m_hScanner, (int)UFS_PARAM.LFD_SCORE, lfdScore);
                 Marshal.FreeHGlobal(lfdScore);
             }
         }
@@ -363,7 +363,7 @@ namespace Brirono
             get
             {
                 IntPtr lfdType = Marshal.AllocHGlobal(sizeof(int));
-                _UFScanner.UFS_GetParameter(m_hScanner, 313, lfdType);
+                _UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.LFD_TYPE, lfdType);
                 int result = Marshal.ReadInt32(lfdType);
                 Marshal.FreeHGlobal(lfdType);
                 return result;
@@ -372,7 +372,7 @@ namespace Brirono
             {
                 IntPtr lfdType = Marshal.AllocHGlobal(sizeof(int));
                 Marshal.WriteInt32(lfdType, value);
-                _UFScanner.UFS_SetParameter(m_hScanner, 313, lfdType);
+                _UFScanner.UFS_SetParameter(m_hScanner, (int)UFS_PARAM.LFD_TYPE, lfdType);
                 Marshal.FreeHGlobal(lfdType);
             }
         }
@@ -383,7 +383,7 @@ namespace Brirono
             get
             {
                 IntPtr lfdFile = Marshal.AllocHGlobal(1024);
-                _UFScanner.UFS_GetParameter(m_hScanner, 314, lfdFile);
+                _UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.LFD_FILE, lfdFile);
                 string result = Marshal.PtrToStringAnsi(lfdFile);
                 Marshal.FreeHGlobal(lfdFile);
                 return result;
@@ -391,7 +391,7 @@ namespace Brirono
             set
             {
                 IntPtr lfdFile = Marshal.StringToHGlobalAnsi(value);
-                _UFScanner.UFS_SetParameter(m_hScanner, 314, lfdFile);
+                _UFScanner.UFS_SetParameter(m_hScanner, (int)UFS_PARAM.LFD_FILE, lfdFile);
                 Marshal.FreeHGlobal(lfdFile);
             }
         }
@@ -402,7 +402,7 @@ namespace Brirono
             get
             {
                 IntPtr sensitivity = Marshal.AllocHGlobal(sizeof(int));
-                _UFScanner.UFS_GetParameter(m_hScanner, 203, sensitivity);
+                _UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.SENSITIVITY, sensitivity);
                 int result = Marshal.ReadInt32(sensitivity);
                 Marshal.FreeHGlobal(sensitivity);
                 return result;
@@ -411,7 +411,7 @@ namespace Brirono
             {
                 IntPtr sensitivity = Marshal.AllocHGlobal(sizeof(int));
                 Marshal.WriteInt32(sensitivity, value);
-                _UFScanner.UFS_SetParameter(m_hScanner, 203, sensitivity);
+                _UFScanner.UFS_SetParameter(m_hScanner, (int)UFS_PARAM.SENSITIVITY, sensitivity);
                 Marshal.FreeHGlobal(sensitivity);
             }
         }
@@ -422,7 +422,7 @@ namespace Brirono
             get
             {
                 IntPtr serial = Marshal.AllocHGlobal(64);
-                _UFScanner.UFS_GetParameter(m_hScanner, 204, serial);
+                _UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.SERIAL, serial);
                 string result = Marshal.PtrToStringAnsi(serial);
                 Marshal.FreeHGlobal(serial);
                 return result;
@@ -435,7 +435,7 @@ namespace Brirono
 			get
 			{
 				IntPtr version = Marshal.AllocHGlobal(64);
-                _UFScanner.UFS_GetParameter(m_hScanner, 210, version);
+                _UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.VERSION, version);
 				string strVersion = Marshal.PtrToStringAnsi(version);
 				Marshal.FreeHGlobal(version);
 				return strVersion;
@@ -448,7 +448,7 @@ namespace Brirono
 			get
 			{
 				IntPtr copyright = Marshal.AllocHGlobal(64);
-                _UFScanner.UFS_GetParameter(m_hScanner, 211, copyright);
+                _UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.COPYRIGHT, copyright);
 				string strCopyright = Marshal.PtrToStringAnsi(copyright);
 				Marshal.FreeHGlobal(copyright);
 				return strCopyright;
@@ -461,7 +461,7 @@ namespace Brirono
 			get
 			{
 				IntPtr fingerCheck = Marshal.AllocHGlobal(sizeof(int));
-				_UFScanner.UFS_GetParameter(m_hScanner, 240, fingerCheck);
+				_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.FINGER_CHECK, fingerCheck);
 				int result = Marshal.ReadInt32(fingerCheck);
 				Marshal.FreeHGlobal(fingerCheck);
 				if (result != 1)
@@ -472,7 +472,7 @@ namespace Brirono
 			{
 				IntPtr fingerCheck = Marshal.AllocHGlobal(sizeof(int));
 				Marshal.WriteInt32(fingerCheck, (value == true) ? 1 : 0);
-				_UFScanner.UFS_SetParameter(m_hScanner, 240, fingerCheck);
+				_UFScanner.UFS_SetParameter(m_hScanner, (int)UFS_PARAM.FINGER_CHECK, fingerCheck);
 				Marshal.FreeHGlobal(fingerCheck);
 			}
 		}
@@ -483,7 +483,7 @@ namespace Brirono
 			get
 			{
 				IntPtr detectCore = Marshal.AllocHGlobal(sizeof(int));
-				_UFScanner.UFS_GetParameter(m_hScanner, 301, detectCore);
+				_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.DETECT_CORE, detectCore);
 				int result = Marshal.ReadInt32(detectCore);
 				Marshal.FreeHGlobal(detectCore);
 				if (result != 1)
@@ -494,7 +494,7 @@ namespace Brirono
 			{
                 IntPtr detectCore = Marshal.AllocHGlobal(sizeof(int));
 				Marshal.WriteInt32(detectCore, (value == true) ? 1 : 0);
-				_UFScanner.UFS_SetParameter(m_hScanner, 301, detectCore);
+				_UFScanner.UFS_SetParameter(m_hScanner, (int)UFS_PARAM.DETECT_CORE, detectCore);
 				Marshal.FreeHGlobal(detectCore);
 			}
 		}
@@ -505,7 +505,7 @@ namespace Brirono
 			get
 			{
 				IntPtr lfdFake = Marshal.AllocHGlobal(sizeof(int));
-				_UFScanner.UFS_GetParameter(m_hScanner, 312, lfdFake);
+				_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.DETECT_FAKE, lfdFake);
 				int result = Marshal.ReadInt32(lfdFake);
 				Marshal.FreeHGlobal(lfdFake);
 				return result;
@@ -514,7 +514,7 @@ namespace Brirono
 			{
 				IntPtr lfdFake = Marshal.AllocHGlobal(sizeof(int));
 				Marshal.WriteInt32(lfdFake, value);
-				_UFScanner.UFS_SetParameter(m_hScanner, 312, lfdFake);
+				_UFScanner.UFS_SetParameter(m_hScanner, (int)UFS_PARAM.DETECT_FAKE, lfdFake);
 				Marshal.FreeHGlobal(lfdFake);
 			}
 		}
@@ -525,7 +525,7 @@ namespace Brirono
 			get
 			{
 				IntPtr lfdLevel = Marshal.AllocHGlobal(sizeof(int));
-				_UFScanner.UFS_GetParameter(m_hScanner, 312, lfdLevel);
+				_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.DETECT_FAKE, lfdLevel);
 				int result = Marshal.ReadInt32(lfdLevel);
 				Marshal.FreeHGlobal(lfdLevel);
 				return result;
@@ -534,7 +534,7 @@ namespace Brirono
 			{
 				IntPtr lfdLevel = Marshal.AllocHGlobal(sizeof(int));
 				Marshal.WriteInt32(lfdLevel, value);
-				_UFScanner.UFS_SetParameter(m_hScanner, 312, lfdLevel);
+				_UFScanner.UFS_SetParameter(m_hScanner, (int)UFS_PARAM.DETECT_FAKE, lfdLevel);
 				Marshal.FreeHGlobal(lfdLevel);
 			}
 		}
@@ -545,7 +545,7 @@ namespace Brirono
 			get
 			{
 				IntPtr templateSize = Marshal.AllocHGlobal(sizeof(int));
-				_UFScanner.UFS_GetParameter(m_hScanner, 302, templateSize);
+				_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.TEMPLATE_SIZE, templateSize);
 				int result = Marshal.ReadInt32(templateSize);
 				Marshal.FreeHGlobal(templateSize);
 				return result;
@@ -554,7 +554,7 @@ namespace Brirono
 			{
 				IntPtr templateSize = Marshal.AllocHGlobal(sizeof(int));
 				Marshal.WriteInt32(templateSize, value);
-				_UFScanner.UFS_SetParameter(m_hScanner, 302, templateSize);
+				_UFScanner.UFS_SetParameter(m_hScanner, (int)UFS_PARAM.TEMPLATE_SIZE, templateSize);
 				Marshal.FreeHGlobal(templateSize);
 			}
 		}
@@ -565,7 +565,7 @@ namespace Brirono
 			get
 			{
 				IntPtr useSif = Marshal.AllocHGlobal(sizeof(int));
-				_UFScanner.UFS_GetParameter(m_hScanner, 311, useSif);
+				_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.USE_SIF, useSif);
 				int result = Marshal.ReadInt32(useSif);
 				Marshal.FreeHGlobal(useSif);
 				if (result != 1)
@@ -576,7 +576,7 @@ namespace Brirono
 			{
 				IntPtr useSif = Marshal.AllocHGlobal(sizeof(int));
 				Marshal.WriteInt32(useSif, (value == true) ? 1 : 0);
-				_UFScanner.UFS_SetParameter(m_hScanner, 311, useSif);
+				_UFScanner.UFS_SetParameter(m_hScanner, (int)UFS_PARAM.USE_SIF, useSif);
 				Marshal.FreeHGlobal(useSif);
 			}
 		}
@@ -587,7 +587,7 @@ namespace Brirono
 			get
 			{
 				IntPtr language = Marshal.AllocHGlobal(sizeof(char) * 6);
-				_UFScanner.UFS_GetParameter(m_hScanner, 401, language);
+				_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.LANGUAGE, language);
 				string result = Marshal.PtrToStringAnsi(language);
 				Marshal.FreeHGlobal(language);
 				return result;
@@ -595,7 +595,7 @@ namespace Brirono
 			set
 			{
 				IntPtr language = Marshal.StringToHGlobalAnsi(value);
-				_UFScanner.UFS_SetParameter(m_hScanner, 401, language);
+				_UFScanner.UFS_SetParameter(m_hScanner, (int)UFS_PARAM.LANGUAGE, language);
 				Marshal.FreeHGlobal(language);
 			}
 		}
@@ -606,7 +606,7 @@ namespace Brirono
 			get
 			{
 				IntPtr fpQualityMode = Marshal.AllocHGlobal(sizeof(int));
-				_UFScanner.UFS_GetParameter(m_hScanner, 402, fpQualityMode);
+				_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.FPQUALITY_MODE, fpQualityMode);
 				int result = Marshal.ReadInt32(fpQualityMode);
 				Marshal.FreeHGlobal(fpQualityMode);
 				return result;
@@ -615,7 +615,7 @@ namespace Brirono
 			{
 				IntPtr fpQualityMode = Marshal.AllocHGlobal(sizeof(int));
 				Marshal.WriteInt32(fpQualityMode, value);
-				_UFScanner.UFS_SetParameter(m_hScanner, 402, fpQualityMode);
+				_UFScanner.UFS_SetParameter(m_hScanner, (int)UFS_PARAM.FPQUALITY_MODE, fpQualityMode);
 				Marshal.FreeHGlobal(fpQualityMode);
 			}
 		}
@@ -626,7 +626,7 @@ namespace Brirono
 			get
 			{
 				IntPtr nfiq2File = Marshal.AllocHGlobal(1024);
-				_UFScanner.UFS_GetParameter(m_hScanner, 406, nfiq2File);
+				_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.NFIQ2_FILE, nfiq2File);
 				string result = Marshal.PtrToStringAnsi(nfiq2File);
 				Marshal.FreeHGlobal(nfiq2File);
 				return result;
@@ -634,7 +634,7 @@ namespace Brirono
 			set
 			{
 				IntPtr nfiq2File = Marshal.StringToHGlobalAnsi(value);
-				_UFScanner.UFS_SetParameter(m_hScanner, 406, nfiq2File);
+				_UFScanner.UFS_SetParameter(m_hScanner, (int)UFS_PARAM.NFIQ2_FILE, nfiq2File);
 				Marshal.FreeHGlobal(nfiq2File);
 			}
 		}
@@ -645,7 +645,7 @@ namespace Brirono
 			get
 			{
 				IntPtr encryption = Marshal.AllocHGlobal(sizeof(int));
-				_UFScanner.UFS_GetParameter(m_hScanner, 405, encryption);
+				_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.ENCRYPTION_MODE, encryption);
 				int result = Marshal.ReadInt32(encryption);
 				Marshal.FreeHGlobal(encryption);
 				return result;
@@ -654,7 +654,7 @@ namespace Brirono
 			{
 				IntPtr encryption = Marshal.AllocHGlobal(sizeof(int));
 				Marshal.WriteInt32(encryption, value);
-				_UFScanner.UFS_SetParameter(m_hScanner, 405, encryption);
+				_UFScanner.UFS_SetParameter(m_hScanner, (int)UFS_PARAM.ENCRYPTION_MODE, encryption);
 				Marshal.FreeHGlobal(encryption);
 			}
         }
