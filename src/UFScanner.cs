@@ -55,7 +55,7 @@ namespace Brirono
 
             int width, height, resolution;
 
-            if (_UFScanner.UFS_GetCaptureImageBufferInfo(m_hScanner, out width, out height, out resolution) != 0)
+            if (_UFScanner.UFS_GetCaptureImageBufferInfo(m_hScanner, out width, out height, out resolution) != (int)UFS_STATUS.OK)
                 return false;
 
             int stride = (width % 4 == 0) ? width : width + (4 - width % 4);
@@ -77,7 +77,7 @@ namespace Brirono
                 string companyID = "";
                 byte[] companyIDBytes = new byte[3];
                 
-                if (_UFScanner.UFS_GetCompanyID(m_hScanner, companyIDBytes) == 0)
+                if (_UFScanner.UFS_GetCompanyID(m_hScanner, companyIDBytes) == (int)UFS_STATUS.OK)
                     companyID = System.Text.Encoding.UTF8.GetString(companyIDBytes);
                 Regex rgx = new Regex("[^a-zA-Z0-9 -]");
 
@@ -144,7 +144,7 @@ namespace Brirono
             {
                 int result = 0;
                 IntPtr ptr = Marshal.AllocHGlobal(sizeof(int));
-                if (_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.DIRTY_CHECK_LEVEL, ptr) == 0)
+                if (_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.DIRTY_CHECK_LEVEL, ptr) == (int)UFS_STATUS.OK)
                 {
                     result = Marshal.ReadInt32(ptr);
                 }
@@ -167,7 +167,7 @@ namespace Brirono
             {
                 int result = 0;
                 IntPtr lfdLevelDev = Marshal.AllocHGlobal(sizeof(int));
-                if (_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.LFD_LEVEL_DEV, lfdLevelDev) == 0)
+                if (_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.LFD_LEVEL_DEV, lfdLevelDev) == (int)UFS_STATUS.OK)
                 {
                     result = Marshal.ReadInt32(lfdLevelDev);
                 }
@@ -190,7 +190,7 @@ namespace Brirono
             {
                 int result = 0;
                 IntPtr lfdScoreDev = Marshal.AllocHGlobal(sizeof(int));
-                if (_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.LFD_SCORE_DEV, lfdScoreDev) == 0)
+                if (_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.LFD_SCORE_DEV, lfdScoreDev) == (int)UFS_STATUS.OK)
                 {
                     result = Marshal.ReadInt32(lfdScoreDev);
                 }
@@ -213,7 +213,7 @@ namespace Brirono
             {
                 int result = 0;
                 IntPtr ptr = Marshal.AllocHGlobal(sizeof(int));
-                if (_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.EXTERNAL_TRIGGER, ptr) == 0)
+                if (_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.EXTERNAL_TRIGGER, ptr) == (int)UFS_STATUS.OK)
                 {
                     result = Marshal.ReadInt32(ptr);
                 }
@@ -238,7 +238,7 @@ namespace Brirono
             {
                 int result = 0;
                 IntPtr ptr = Marshal.AllocHGlobal(sizeof(int));
-                if (_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.IMAGE_ROTATION_180_DEV, ptr) == 0)
+                if (_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.IMAGE_ROTATION_180_DEV, ptr) == (int)UFS_STATUS.OK)
                 {
                     result = Marshal.ReadInt32(ptr);
                 }
@@ -263,7 +263,7 @@ namespace Brirono
             {
                 int result = 0;
                 IntPtr ptr = Marshal.AllocHGlobal(sizeof(int));
-                if (_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.TEMPLATE_SIZE_DEV, ptr) == 0)
+                if (_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.TEMPLATE_SIZE_DEV, ptr) == (int)UFS_STATUS.OK)
                 {
                     result = Marshal.ReadInt32(ptr);
                 }
@@ -286,7 +286,7 @@ namespace Brirono
             {
                 int result = 0;
                 IntPtr ptr = Marshal.AllocHGlobal(sizeof(int));
-                if (_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.SECURITY_LEVEL_DEV, ptr) == 0)
+                if (_UFScanner.UFS_GetParameter(m_hScanner, (int)UFS_PARAM.SECURITY_LEVEL_DEV, ptr) == (int)UFS_STATUS.OK)
                 {
                     result = Marshal.ReadInt32(ptr);
                 }
@@ -694,7 +694,7 @@ namespace Brirono
             {
                 int bIsSensorON;
                 bool res = false;
-                if (_UFScanner.UFS_IsSensorOn(m_hScanner, out bIsSensorON) == 0)
+                if (_UFScanner.UFS_IsSensorOn(m_hScanner, out bIsSensorON) == (int)UFS_STATUS.OK)
                 {
                     if (bIsSensorON == 1)
                     {
@@ -712,7 +712,7 @@ namespace Brirono
             {
                 int bIsFingerON;
                 bool res = false;
-                if (_UFScanner.UFS_IsFingerOn(m_hScanner, out bIsFingerON) == 0)
+                if (_UFScanner.UFS_IsFingerOn(m_hScanner, out bIsFingerON) == (int)UFS_STATUS.OK)
                 {
                     if (bIsFingerON == 1)
                     {
@@ -730,7 +730,7 @@ namespace Brirono
             {
                 int bIsCapturing;
                 bool res = false;
-                if (_UFScanner.UFS_IsCapturing(m_hScanner, out bIsCapturing) == 0)
+                if (_UFScanner.UFS_IsCapturing(m_hScanner, out bIsCapturing) == (int)UFS_STATUS.OK)
                 {
                     if (bIsCapturing == 1)
                     {
@@ -854,7 +854,7 @@ namespace Brirono
             // 이미지 중 가장 큰(메모리 상에서) 사이즈를 획득한다.
             int res = _UFScanner.UFS_GetCaptureImageBufferInfo(m_hScanner, out width, out height, out resolution);
 
-            if (res == 0)
+            if (res == (int)UFS_STATUS.OK)
             {
                 // 이미지의 버퍼를 획득하고 capture 모드 작동
                 imageBytes = new byte[width * height];
