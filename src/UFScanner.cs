@@ -471,7 +471,7 @@ namespace Brirono
 			set
 			{
 				IntPtr fingerCheck = Marshal.AllocHGlobal(sizeof(int));
-				Marshal.WriteInt32(fingerCheck, (value == true) ? 1 : 0);
+				Marshal.WriteInt32(fingerCheck, value ? 1 : 0);
 				_UFScanner.UFS_SetParameter(m_hScanner, (int)UFS_PARAM.FINGER_CHECK, fingerCheck);
 				Marshal.FreeHGlobal(fingerCheck);
 			}
@@ -493,7 +493,7 @@ namespace Brirono
 			set
 			{
                 IntPtr detectCore = Marshal.AllocHGlobal(sizeof(int));
-				Marshal.WriteInt32(detectCore, (value == true) ? 1 : 0);
+				Marshal.WriteInt32(detectCore, value ? 1 : 0);
 				_UFScanner.UFS_SetParameter(m_hScanner, (int)UFS_PARAM.DETECT_CORE, detectCore);
 				Marshal.FreeHGlobal(detectCore);
 			}
@@ -575,7 +575,7 @@ namespace Brirono
 			set
 			{
 				IntPtr useSif = Marshal.AllocHGlobal(sizeof(int));
-				Marshal.WriteInt32(useSif, (value == true) ? 1 : 0);
+				Marshal.WriteInt32(useSif, value ? 1 : 0);
 				_UFScanner.UFS_SetParameter(m_hScanner, (int)UFS_PARAM.USE_SIF, useSif);
 				Marshal.FreeHGlobal(useSif);
 			}
@@ -903,7 +903,7 @@ namespace Brirono
                     }
                     for (int i = nWidth; i < stride; ++i)
                     {
-                        imageWithStride[i + j * stride] = (byte)255;
+                        imageWithStride[i + j * stride] = 255;
                     }
                 }
                 Marshal.Copy(imageWithStride, 0, Imagedata.Scan0, stride * nHeight);
@@ -998,7 +998,7 @@ namespace Brirono
                 }
                 for (int i = width; i < stride; ++i)
                 {
-                    imageData[i + j * stride] = (byte)255;
+                    imageData[i + j * stride] = 255;
                 }
             }
             bitmap = new Bitmap(stride, height, PixelFormat.Format8bppIndexed);
@@ -1046,7 +1046,7 @@ namespace Brirono
                 }
                 for (int i = width; i < stride; ++i)
                 {
-                    imageWithStride[i + j * stride] = (byte)255;
+                    imageWithStride[i + j * stride] = 255;
                 }
             }
 
@@ -1063,7 +1063,7 @@ namespace Brirono
 		public UFS_STATUS DrawCaptureImageBuffer(Graphics g, Rectangle rect, bool DrawCore)
 		{
             IntPtr hdc = g.GetHdc();
-			try { return (UFS_STATUS)_UFScanner.UFS_DrawCaptureImageBuffer(m_hScanner, hdc, rect.Left, rect.Top, rect.Right, rect.Bottom,  DrawCore == true? 1: 0); }
+			try { return (UFS_STATUS)_UFScanner.UFS_DrawCaptureImageBuffer(m_hScanner, hdc, rect.Left, rect.Top, rect.Right, rect.Bottom,  DrawCore ? 1 : 0); }
 			finally { g.ReleaseHdc(hdc); }
 		} 
 
@@ -1185,7 +1185,7 @@ namespace Brirono
         public UFS_STATUS DrawFeatureBuffer(Graphics g, Rectangle rect, bool DrawCore)
         {
             IntPtr hdc = g.GetHdc();
-            try { return (UFS_STATUS)_UFScanner.UFS_DrawFeatureBuffer(m_hScanner, hdc, rect.Left, rect.Top, rect.Right, rect.Bottom, DrawCore == true ? 1 : 0); }
+            try { return (UFS_STATUS)_UFScanner.UFS_DrawFeatureBuffer(m_hScanner, hdc, rect.Left, rect.Top, rect.Right, rect.Bottom, DrawCore ? 1 : 0); }
             finally { g.ReleaseHdc(hdc); }
         }
 
